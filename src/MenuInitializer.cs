@@ -1,0 +1,57 @@
+using UnityEngine;
+
+class MenuInitializer : Photon.MonoBehaviour {
+    private string defaultDisconnectionCause = "Can't connect to the server or server is full! Check your internet connection and try again later!";
+    private string disconnectionCause = "Can't connect to the server or server is full! Check your internet connection and try again later!";
+    private void Awake()
+    {
+        PhotonNetwork.isMessageQueueRunning = true;
+       
+        GameFacade.Init();
+        GameFacade.ApplySettings();
+
+        GameFacade.windowManager.ShowWindow("UI/UIConnectingWindow", true);
+
+        if (string.IsNullOrEmpty(PhotonNetwork.playerName) && string.IsNullOrEmpty(A10.username))
+        {
+            A10.username = Utils.GenerateSurname();
+            PhotonNetwork.playerName = A10.username;
+        }
+    }
+
+    private void OnDisconnectedFromPhoton()
+    {
+        GameFacade.windowManager.CloseCurrentWindow(false);
+        GameFacade.dialogManager.HideStatus();
+        GameFacade.dialogManager.ShowMessageReconnect(disconnectionCause, OnReconnectCallback);
+    }
+
+    private void OnConnectionFail(DisconnectCause cause)
+    {
+        if (cause == DisconnectCause.DisconnectByServerUserLimit)
+        {
+            disconnectionCause = "Server is full! Try again later.";
+        }
+        else
+        {
+            disconnectionCause = defaultDisconnectionCause;
+        }
+    }
+
+    private void OnFailedConnectToPhoton(DisconnectCause cause)
+    {
+        if (cause == DisconnectCause.DisconnectByServerUserLimit)
+        {
+            disconnectionCause = "Server is full! Try again later.";
+        }
+        else
+        {
+            disconnectionCause = defaultDisconnectionCause;
+        }
+    }
+
+    private void OnReconnectCallback(bool result)
+    {
+        GameFacade.windowManager.ShowWindow("UI/UIConnectingWindow", true);
+    }
+}
