@@ -50,7 +50,7 @@ class GameFacade{
     //-------------------------------------
     public static string GetNickname()
     {
-		return EVTENIX.username;
+		return GameFacade.username;
     }
 
     //------------------------------------

@@ -66,7 +66,7 @@ class GameGUI : MonoBehaviour, IEventListener
         {
             if (GameFacade.gameLogicManager.IsRoundActive() || (int)GameFacade.gameLogicManager.state == (int)GameLogicManager.eState.warmup)
             {
-                if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deatmath)
+                if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deathmatch)
                 {
                     statisticWindow = Instantiate(Resources.Load("UI/UIStatistic")) as GameObject;
                 }
@@ -167,7 +167,7 @@ class GameGUI : MonoBehaviour, IEventListener
             state = eState.menu;
             GameFacade.eventController.DispatchEvent(new eEvent(eEventType.EVENT_USER_MENU_ENTER));
             A10Logo.SetActive(true);
-            if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deatmath)
+            if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deathmatch)
             {
                 GameFacade.windowManager.ShowWindow("UI/UIGameMenu", true);
             }
@@ -226,7 +226,7 @@ class GameGUI : MonoBehaviour, IEventListener
                     {
                         Destroy(roundResults);
                     }
-                    if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deatmath)
+                    if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deathmatch)
                     {
                         roundResults = Instantiate(Resources.Load("UI/UIRoundResults")) as GameObject;
                     }

@@ -56,7 +56,7 @@ class MegaDamage : Pickup
 
         foreach (BaseWeapon weapon in player.weaponController.possibleWeapons)
         {
-            Renderer[] renderers = weapon.GetRenderers();
+            List<Renderer> renderers = weapon.GetRenderers();
             foreach (Renderer renderer in renderers)
             {
                 if (renderer.particleSystem == null)
@@ -82,7 +82,7 @@ class MegaDamage : Pickup
 
         foreach (BaseWeapon weapon in player.weaponController.possibleWeapons)
         {
-            Renderer[] renderers = weapon.GetRenderers();
+            List<Renderer> renderers = weapon.GetRenderers();
             foreach (Renderer renderer in renderers)
             {
                 if (renderer.particleSystem == null)

@@ -12,10 +12,10 @@ class MenuInitializer : Photon.MonoBehaviour {
 
         GameFacade.windowManager.ShowWindow("UI/UIConnectingWindow", true);
 
-        if (string.IsNullOrEmpty(PhotonNetwork.playerName) && string.IsNullOrEmpty(A10.username))
+        if (string.IsNullOrEmpty(PhotonNetwork.playerName) && string.IsNullOrEmpty(GameFacade.username))
         {
-            A10.username = Utils.GenerateSurname();
-            PhotonNetwork.playerName = A10.username;
+            GameFacade.username = Utils.GenerateSurname();
+            PhotonNetwork.playerName = GameFacade.username;
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using PlayerIOClient;
-using DecalSystem.Runtime;
 using UnityEngine;
 
 public class PlayerSync : PlayerBehaviour{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DecalSystem.Runtime;
 
 class RaycastWeapon : BaseWeapon
 {

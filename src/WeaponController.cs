@@ -96,7 +96,7 @@ public class WeaponController : PlayerBehaviour
     {
         if (isMine && playerInfo.isAlive)
         {
-            if (GameGUI.instance.state != GameGUI.eGUIState.state_game)
+            if (GameGUI.instance.state != GameGUI.eState.normal)
             {
                 return;
             }
