@@ -119,11 +119,14 @@ public class HostConsole
         switch (s.ToLowerInvariant()) { case "left": return 0; case "right": return 1; case "middle": return 2; default: return int.Parse(s, Inv); }
     }
 
-    // The active object by name (a clone also by its prefab's name), or by path Root/Child.
+    // The active object by name (a clone also by its prefab's name; NAME:N the N-th of that name), or by path Root/Child.
     public static GameObject Find(string name)
     {
         string[] parts = name.Split('/');
-        GameObject go = GameObject.Find(parts[0]) ?? GameObject.Find(parts[0] + "(Clone)");
+        int colon = parts[0].LastIndexOf(':'), n;
+        if (colon < 0 || !int.TryParse(parts[0].Substring(colon + 1), out n)) n = 1;
+        else parts[0] = parts[0].Substring(0, colon);
+        GameObject go = EngineHost.LiveObjects.Where(g => g.activeInHierarchy && (g.name == parts[0] || g.name == parts[0] + "(Clone)")).Skip(n - 1).FirstOrDefault();
         for (int i = 1; go != null && i < parts.Length; i++)
         {
             Transform t = go.transform.Find(parts[i]);

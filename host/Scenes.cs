@@ -2,13 +2,22 @@
 using UnityEngine;
 using static SceneKit;
 
-public static class Scenes
+public static partial class Scenes
 {
     public static void RegisterAll()
     {
         EngineHost.RegisterScene("mainmenu", MainMenu);
         EngineHost.RegisterPrefab("UI/UIConnectingWindow", ConnectingWindow);
+        RegisterNetwork();
+        RegisterMenus();
+        RegisterGame();
+        RegisterCombat();
     }
+
+    static partial void RegisterNetwork();
+    static partial void RegisterMenus();
+    static partial void RegisterGame();
+    static partial void RegisterCombat();
 
     static void MainMenu()
     {

@@ -64,7 +64,7 @@ class GameFacade{
     //-------------------------------------
     public static void Init()
     {
-
+        consoleService.enabled = true;
     }
 		
     //---------------------------------------

@@ -84,7 +84,7 @@ public class LobbyGUI : MonoBehaviour
             GUILayout.Width(100f)
         }))
         {
-            PhotonNetwork.CreateRoom(roomName, true, true, 10);
+            PhotonNetwork.CreateRoom(roomName, true, true, 10, new Hashtable() { { "roundTime", GameFacade.ROUND_LENGTH }, { "minPlayers", 2 }, { "gamemode", GameLogicManager.eGameMode.deathmatch } }, null);
         }
         GUILayout.EndHorizontal();
         GUILayout.BeginHorizontal(new GUILayoutOption[0]);

@@ -38,7 +38,7 @@ class MenuInitializer : Photon.MonoBehaviour {
         }
     }
 
-    private void OnFailedConnectToPhoton(DisconnectCause cause)
+    private void OnFailedToConnectToPhoton(DisconnectCause cause)
     {
         if (cause == DisconnectCause.DisconnectByServerUserLimit)
         {

@@ -30,6 +30,7 @@ class UIMatchMakingWindow : UIWindow {
 		Hashtable roomProperty = new Hashtable();
 		roomProperty.Add("roundTime", 300);
 		roomProperty.Add("minPlayers", 2);
+		roomProperty.Add("gamemode", GameLogicManager.eGameMode.deathmatch);
 
 		PhotonNetwork.CreateRoom(null, true, true, 6, roomProperty, null);
 		UnityEngine.Debug.Log("Attempt to create new room!");
@@ -54,6 +55,7 @@ class UIMatchMakingWindow : UIWindow {
 			Hashtable roomProperty = new Hashtable();
 			roomProperty.Add("roundTime", 300);
 			roomProperty.Add("minPlayers", 2);
+			roomProperty.Add("gamemode", GameLogicManager.eGameMode.deathmatch);
 
 			PhotonNetwork.CreateRoom(roomName, isVisible, true, 6, roomProperty, null);						
 		}

@@ -1,8 +1,12 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 class WindowManager : MonoBehaviour {
 
     private UIWindow mCurrentWindow;
+    // Hiding deactivates the window's shown children, not the window: it still gets the Photon callbacks it waits for.
+    private List<GameObject> mHiddenChildren = new List<GameObject>();
+    private bool mHidden;
 
     //-----------------------------------------
     public void ShowWindow(string prefabPath, bool immediately) {
@@ -15,16 +19,26 @@ class WindowManager : MonoBehaviour {
 
     //-----------------------------------------
     public void HideCurrentWindow() {
-        if (mCurrentWindow != null) {
-            mCurrentWindow.gameObject.SetActive(false);
+        if (mCurrentWindow != null && !mHidden) {
+            foreach (Transform child in mCurrentWindow.transform) {
+                if (child.gameObject.activeSelf) {
+                    mHiddenChildren.Add(child.gameObject);
+                    child.gameObject.SetActive(false);
+                }
+            }
+            mHidden = true;
         }
     }
 
     //-----------------------------------------
     public void ShowCurrentWindow() {
-        if (mCurrentWindow != null) {
-            mCurrentWindow.gameObject.SetActive(true);
+        foreach (GameObject child in mHiddenChildren) {
+            if (child != null) {
+                child.SetActive(true);
+            }
         }
+        mHiddenChildren.Clear();
+        mHidden = false;
     }
 
     //-----------------------------------------
@@ -34,10 +48,12 @@ class WindowManager : MonoBehaviour {
             Destroy(mCurrentWindow.gameObject);
         }
         mCurrentWindow = null;
+        mHiddenChildren.Clear();
+        mHidden = false;
     }
 
     //-----------------------------------------
     public bool IsWindowShowed() {
-        return mCurrentWindow != null && mCurrentWindow.gameObject.activeSelf;
+        return mCurrentWindow != null && !mHidden;
     }
 }

@@ -28,9 +28,8 @@ public class CoreTests
         GameFacade.username = null;
         PhotonNetwork.playerName = "";
         HostConsole host = TestHost.Start("mainmenu");
-        host.Wait(0.1f);
 
-        Assert.Matches("Check connection\\.\\.|Connecting\\.\\.", host.Execute("screen"));
+        Assert.Contains("Check connection..", host.Execute("screen"));
         Assert.NotNull(Object.FindObjectOfType(typeof(UIConnectingWindow)));
         Assert.False(string.IsNullOrEmpty(GameFacade.username));
         Assert.Equal(GameFacade.username, PhotonNetwork.playerName);
@@ -89,13 +88,17 @@ public class CoreTests
         EngineHost.RegisterScene("empty", () => { });
         WindowManager windows = new GameObject("WindowManager").AddComponent<WindowManager>();
         windows.ShowWindow("UI/UIConnectingWindow", true);
-        GameObject window = Object.FindObjectOfType(typeof(UIConnectingWindow)) is UIConnectingWindow w ? w.gameObject : null;
+        UIConnectingWindow connecting = (UIConnectingWindow)Object.FindObjectOfType(typeof(UIConnectingWindow));
+        GameObject window = connecting.gameObject;
 
         windows.HideCurrentWindow();
         Assert.False(windows.IsWindowShowed());
-        Assert.False(window.activeSelf);
+        Assert.True(window.activeSelf);
+        Assert.False(connecting.stateLabel.gameObject.activeSelf);
         windows.ShowCurrentWindow();
         Assert.True(windows.IsWindowShowed());
+        Assert.True(connecting.stateLabel.gameObject.activeSelf);
+        Assert.False(connecting.reconnectButton.gameObject.activeSelf);
 
         windows.CloseCurrentWindow(false);
         host.Wait(0.05f);

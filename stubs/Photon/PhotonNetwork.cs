@@ -169,28 +169,28 @@ public static class PhotonNetwork
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
     {
         GameObject prefab = Resources.Load(prefabName) as GameObject;
-        if (room == null || prefab == null || prefab.GetComponentsInChildren<PhotonView>().Length == 0)
+        if (room == null || prefab == null || prefab.GetComponentsInChildren<PhotonView>(true).Length == 0)
         {
             Debug.LogError("PhotonNetwork.Instantiate " + prefabName + ": needs a room and a prefab with a PhotonView");
             return null;
         }
-        int[] ids = prefab.GetComponentsInChildren<PhotonView>().Select(v => AllocateViewID()).ToArray();
-        GameObject go = Spawn(prefab, position, rotation, ids, data, local, time);
+        int[] ids = prefab.GetComponentsInChildren<PhotonView>(true).Select(v => AllocateViewID()).ToArray();
+        // Sent first: the copy's Awake may already send RPCs to its views.
         Event(1, ids[0], 1, 0, w =>
         {
             w.Write(prefabName); Wire.Write(w, position); Wire.Write(w, rotation); Wire.Write(w, data); Wire.Write(w, ids);
         });
-        return go;
+        return Spawn(prefab, position, rotation, ids, data, local, time);
     }
 
     // The views get their ids and data before the copy wakes (Instantiate copies their serialized fields).
     static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, int[] ids, object[] data, PhotonPlayer sender, double stamp)
     {
-        PhotonView[] marks = prefab.GetComponentsInChildren<PhotonView>();
-        for (int i = 0; i < marks.Length; i++) marks[i].Prepare(ids[i], ids[0], data);
+        PhotonView[] marks = prefab.GetComponentsInChildren<PhotonView>(true);
+        for (int i = 0; i < marks.Length && i < ids.Length; i++) marks[i].Prepare(ids[i], ids[0], data);
         GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
         foreach (PhotonView v in marks) v.Prepare(0, 0, null);
-        PhotonView[] made = go.GetComponentsInChildren<PhotonView>();
+        PhotonView[] made = go.GetComponentsInChildren<PhotonView>(true);
         for (int i = 0; i < made.Length && i < ids.Length; i++)
         {
             made[i].Prepare(ids[i], ids[0], data);
@@ -222,7 +222,7 @@ public static class PhotonNetwork
 
     static void Remove(GameObject go)
     {
-        foreach (PhotonView v in go.GetComponentsInChildren<PhotonView>())
+        foreach (PhotonView v in go.GetComponentsInChildren<PhotonView>(true))
         {
             allocated.Remove(v.viewID);
             PhotonView known;
@@ -270,11 +270,18 @@ public static class PhotonNetwork
                 MethodInfo chosen = candidates.FirstOrDefault(m => (call = Fit(m, args, info, exact)) != null);
                 if (chosen == null) continue;
                 found = true;
-                chosen.Invoke(c, call);
+                Run(chosen, c, call);
                 break;
             }
         }
         if (!found) Debug.LogError("PhotonView " + view.viewID + " has no [RPC] " + method + " taking " + args.Length + " argument(s)");
+    }
+
+    // Script exceptions are logged, as the engine does, and don't reach the caller or stop the message queue.
+    static void Run(MethodInfo m, object target, object[] args)
+    {
+        try { m.Invoke(target, args); }
+        catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
     }
 
     static object[] Fit(MethodInfo m, object[] args, PhotonMessageInfo info, bool exact)
@@ -388,7 +395,7 @@ public static class PhotonNetwork
             MethodInfo m = v == null || !v.isMine || v.observed == null ? null : SerializeMethod(v.observed);
             if (m == null) continue;
             PhotonStream stream = new PhotonStream(true, null);
-            m.Invoke(v.observed, new object[] { stream, new PhotonMessageInfo(local, time, v) });
+            Run(m, v.observed, new object[] { stream, new PhotonMessageInfo(local, time, v) });
             if (stream.data.Count > 0) Event(3, v.viewID, 0, 0, w => Wire.Write(w, stream.data.ToArray()));
         }
     }
@@ -524,7 +531,7 @@ public static class PhotonNetwork
             case 3: // observed state
                 MethodInfo m = view == null || view.observed == null ? null : SerializeMethod(view.observed);
                 PhotonStream stream = new PhotonStream(false, new List<object>((object[])Wire.Read(r)));
-                if (m != null) m.Invoke(view.observed, new object[] { stream, new PhotonMessageInfo(sender, stamp, view) });
+                if (m != null) Run(m, view.observed, new object[] { stream, new PhotonMessageInfo(sender, stamp, view) });
                 break;
             case 4: // a player's objects destroyed
                 RemoveOwned(viewId);

@@ -17,16 +17,11 @@ public class UITexture : MonoBehaviour
     public float alpha = 1f;
 }
 
-// A click (OnClick) sends functionName to target, as NGUI's button message does.
+// target and functionName name the handler a click reaches (the host's screen shows them; `send` makes the click).
 public class UIButton : MonoBehaviour
 {
     public GameObject target;
     public string functionName;
-
-    public void OnClick()
-    {
-        if (target != null && !string.IsNullOrEmpty(functionName)) target.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
-    }
 }
 
 // Submit (the Return key in NGUI) sends functionName with the text to eventReceiver (this object when none).

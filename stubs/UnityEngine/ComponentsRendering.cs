@@ -77,7 +77,10 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
-    public class Mesh : Object { }
+    public class Mesh : Object
+    {
+        public Bounds bounds;
+    }
 
     public class MeshFilter : Component
     {

@@ -112,6 +112,7 @@ namespace UnityEngine
             Screen.showCursor = true;
             PlayerPrefs.Unload();
             ResetInput();
+            Physics.ResetLayerCollisions();
         }
 
         public static void SendToAll(string method, object arg)
