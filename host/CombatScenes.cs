@@ -70,13 +70,13 @@ public static partial class Scenes
             box.gameObject.AddComponent<MeshRenderer>().material = Mat(box.name);
         }
 
-        // Along x = 20, between two spawn points, and the jetpack at x = -20.
+        // Along x = 20, between two spawn points; the jetpack nearer the middle.
         PickupAt<Health>(level, "Health", 11, new Vector3(20, 1, -12));
         Ammo(level, "RocketAmmo", 12, new Vector3(20, 1, -6), "rocket_launcher");
         Ammo(level, "GrenadeAmmo", 13, new Vector3(20, 1, 0), "grenade").ammoCount = 3;
         PickupAt<MegaHealth>(level, "MegaHealth", 14, new Vector3(20, 1, 6));
         PickupAt<MegaDamage>(level, "MegaDamage", 15, new Vector3(20, 1, 12)).megaDamageMaterial = Mat("MegaDamageGlow");
-        PickupAt<Jetpack>(level, "Jetpack", 16, new Vector3(-20, 1, 0));
+        PickupAt<Jetpack>(level, "Jetpack", 16, new Vector3(-10, 1, 0));
 
         // The gate and its shootable trigger in front of the spawn point at (20, z 20); the same for the rotating object at (-20, z 20).
         Gate gate = View<Gate>(Thing("Gate", level, new Vector3(12, 2, 27), new Vector3(6, 4, 1), "Map", false), 21);
@@ -93,9 +93,9 @@ public static partial class Scenes
         rt.openMaterial = Mat("RotatingOn");
         rt.renderer.sharedMaterial = rt.closeMaterial = Mat("RotatingOff");
 
-        // A lift south of the spawn point at (-20, z 20): its top flush with the floor, then 12 up.
+        // A lift by the west wall: it stops about 1 short of a waypoint, its top just below the floor, then 12 up (off it west is the death zone).
         MovingPlatform lift = View<MovingPlatform>(Thing("MovingPlatform", level, Vector3.zero, new Vector3(4, 0.5f, 4), "Map", false), 23);
-        lift.WayPoints = new[] { new Vector3(-20, -0.25f, 10), new Vector3(-20, 11.75f, 10) };
+        lift.WayPoints = new[] { new Vector3(-27, -1.3f, 10), new Vector3(-27, 12.75f, 10) };
         GameObject top = Thing("PlatformTrigger", lift.transform, Vector3.zero, new Vector3(4, 2.5f, 4), "Triggers", true, typeof(MovingPlatformTrigger));
         top.transform.localPosition = new Vector3(0, 1.25f, 0);
 

@@ -27,7 +27,6 @@ public class Grenade : BaseBullet {
 
     public override void OnLifeTimeEnd()
     {
-        base.OnLifeTimeEnd();
         if (photonView.isMine)
         {
             CalculateDamage();

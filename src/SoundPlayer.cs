@@ -66,6 +66,7 @@ public class SoundPlayer : MonoBehaviour
 			// An unknown name yields a null clip.
 			AudioClip clip = GetClipByName(name);
 			so.SetClip(clip);
+			so.audio.volume = soundVolume;
 		}
 		
 		return so;
