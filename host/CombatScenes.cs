@@ -10,7 +10,7 @@ public static partial class Scenes
     {
         EngineHost.RegisterPrefab("Players/Rocket", Rocket);
         EngineHost.RegisterPrefab("Players/Grenade", GrenadePrefab);
-        EngineHost.RegisterPrefab("Players/RocketLauncherDrop", () => Ammo(null, "RocketLauncherDrop", 0, Vector3.zero, "rocket_launcher").gameObject);
+        EngineHost.RegisterPrefab("Players/RocketLauncherDrop", () => AmmoAt(null, "RocketLauncherDrop", 0, Vector3.zero, "rocket_launcher").gameObject);
         EngineHost.RegisterPrefab("Players/WeaponRail", Rail);
         EngineHost.RegisterPrefab("Players/Explosion", () => Effect("Explosion", ParticleEffect.eParticleEffectType.EXPLOSION));
         EngineHost.RegisterPrefab("Players/PickupEffect", () => Effect("PickupEffect", ParticleEffect.eParticleEffectType.PICKUP_YELLOW));
@@ -18,10 +18,6 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Players/BloodSparkles", () => Effect("BloodSparkles", ParticleEffect.eParticleEffectType.BLOOD_SPARKLES));
         EngineHost.RegisterPrefab("Players/BodySplash", () => Effect("BodySplash", ParticleEffect.eParticleEffectType.BODY_SPLASH));
         EngineHost.RegisterPrefab("Managers/SoundPlayer", Sounds);
-        // The players get a second camera copying the main one; networktest gets the loose components.
-        EngineHost.RegisterPrefab("Players/SpaceWarrior", () => WithCopyCamera(Player("SpaceWarrior")));
-        EngineHost.RegisterPrefab("Players/SpaceGirl", () => WithCopyCamera(Player("SpaceGirl")));
-        EngineHost.RegisterScene("networktest", () => { NetworkTest(); LooseComponents(); });
     }
 
     static Material Mat(string name) { return new Material((Shader)null) { name = name }; }
@@ -54,7 +50,7 @@ public static partial class Scenes
         return View<T>(go, id);
     }
 
-    static Ammo Ammo(Transform parent, string name, int id, Vector3 at, string weaponType)
+    static Ammo AmmoAt(Transform parent, string name, int id, Vector3 at, string weaponType)
     {
         Ammo ammo = PickupAt<Ammo>(parent, name, id, at);
         ammo.weaponType = weaponType;
@@ -72,8 +68,8 @@ public static partial class Scenes
 
         // Along x = 20, between two spawn points; the jetpack nearer the middle.
         PickupAt<Health>(level, "Health", 11, new Vector3(20, 1, -12));
-        Ammo(level, "RocketAmmo", 12, new Vector3(20, 1, -6), "rocket_launcher");
-        Ammo(level, "GrenadeAmmo", 13, new Vector3(20, 1, 0), "grenade").ammoCount = 3;
+        AmmoAt(level, "RocketAmmo", 12, new Vector3(20, 1, -6), "rocket_launcher");
+        AmmoAt(level, "GrenadeAmmo", 13, new Vector3(20, 1, 0), "grenade").ammoCount = 3;
         PickupAt<MegaHealth>(level, "MegaHealth", 14, new Vector3(20, 1, 6));
         PickupAt<MegaDamage>(level, "MegaDamage", 15, new Vector3(20, 1, 12)).megaDamageMaterial = Mat("MegaDamageGlow");
         PickupAt<Jetpack>(level, "Jetpack", 16, new Vector3(-10, 1, 0));
@@ -156,13 +152,7 @@ public static partial class Scenes
         return player.gameObject;
     }
 
-    static GameObject WithCopyCamera(GameObject player)
-    {
-        Transform eye = player.transform.Find("Camera");
-        Go("WeaponCamera", eye, typeof(Camera), typeof(CopyCamera)).GetComponent<CopyCamera>().copyCamera = eye.camera;
-        return player;
-    }
-
+    // The loose components no other scene holds (networktest).
     static void LooseComponents()
     {
         Go("Spaceship", null, typeof(Spaceship));

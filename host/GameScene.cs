@@ -20,8 +20,6 @@ public static partial class Scenes
         EngineHost.RegisterPrefab(UIRoundResults.PREFAB_PATH, () => RoundResults("UIRoundResults"));
         EngineHost.RegisterPrefab(UIRoundResults.TEAM_PREFAB_PATH, () => RoundResults("UIRoundResultsTeam"));
         EngineHost.RegisterPrefab("UI/GameUserEntry", UserEntry);
-        // Placeholders the players need on spawn; the combat issue's file may register fuller ones after these.
-        EngineHost.RegisterPrefab("Managers/SoundPlayer", SoundPlayerPrefab);
         EngineHost.RegisterPrefab("Decals/RailDecalSystem", DecalSystem);
     }
 
@@ -131,6 +129,7 @@ public static partial class Scenes
         eye.tag = "MainCamera";
         eye.transform.localPosition = Vector3.up * 0.7f;
         eye.GetComponent<Vignetting>().enabled = false;
+        Go("WeaponCamera", eye.transform, typeof(Camera), typeof(CopyCamera)).GetComponent<CopyCamera>().copyCamera = eye.camera;
 
         RaycastWeapon rail = Weapon<RaycastWeapon>(eye.transform, spine, "Railgun", "railgun", -1, "rail");
         rail.shootInterval = 1.5f;
@@ -216,13 +215,6 @@ public static partial class Scenes
         w.winnerLabel = Label(w.transform, "WinnerLabel", "Winner: %1");
         Button(w.transform, "MenuButton", "Menu", w.gameObject, "OnMenuButton");
         return w.gameObject;
-    }
-
-    static GameObject SoundPlayerPrefab()
-    {
-        SoundPlayer player = Add<SoundPlayer>("SoundPlayer", null);
-        player.sounds = System.Array.ConvertAll(PlayerSounds, s => new AudioClip(s, 0.5f));
-        return player.gameObject;
     }
 
     static GameObject DecalSystem()

@@ -72,5 +72,6 @@ public static partial class Scenes
         Go("DontDestroyOnLoad", null, typeof(TestDontDestroyOnLoad));
         OnClickLoadSomething reload = Button(null, "ReloadButton", "Reload", null, null).gameObject.AddComponent<OnClickLoadSomething>();
         reload.ResourceToLoad = "networktest";
+        LooseComponents();
     }
 }

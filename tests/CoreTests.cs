@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Threading;
+using ExitGames.Client.DemoParticle;
 using UnityEngine;
 using Xunit;
 
@@ -110,5 +112,22 @@ public class CoreTests
         Application.LoadLevel("empty");
         host.Wait(0.05f);
         Assert.False(windows.IsWindowShowed());
+    }
+
+    [Fact]
+    public void TimeKeeperFiresAfterItsIntervalOrWhenForcedButNeverWhileDisabled()
+    {
+        TimeKeeper keeper = new TimeKeeper(50);
+        Assert.False(keeper.ShouldExecute);
+        keeper.ShouldExecute = true;
+        Assert.True(keeper.ShouldExecute);
+        keeper.IsEnabled = false;
+        Assert.False(keeper.ShouldExecute);
+
+        keeper.IsEnabled = true;
+        keeper.Reset();
+        Assert.False(keeper.ShouldExecute);
+        Thread.Sleep(80);
+        Assert.True(keeper.ShouldExecute);
     }
 }

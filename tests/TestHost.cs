@@ -22,6 +22,7 @@ static class TestHost
     public static HostConsole Start(string scene)
     {
         EngineHost.Reset();
+        PhotonNetwork.Disconnect();
         Scenes.RegisterAll();
         if (scene != null) EngineHost.LoadScene(scene);
         return new HostConsole();
