@@ -99,7 +99,7 @@ internal class MenuController : MonoBehaviour {
                     return;
                 }
             }
-            PhotonNetwork.CreateRoom(roomName, true, true, 0, new Hashtable() { { "roundTime", 300 }, { "minPlayers", 2 }, { "gamemode", GameLogicManager.eGameMode.deathmatch } }, null);
+            PhotonNetwork.CreateRoom(roomName, true, true, 0, new Hashtable() { { "roundTime", GameFacade.ROUND_LENGTH }, { "minPlayers", 2 }, { "gamemode", GameLogicManager.eGameMode.deathmatch } }, null);
         }
     }
 

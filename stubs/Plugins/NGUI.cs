@@ -38,23 +38,9 @@ public class UIInput : MonoBehaviour
     }
 }
 
-// A change of isChecked (a click toggles it) sends functionName with the new state to eventReceiver (this object when none), on the next frame.
 public class UICheckbox : MonoBehaviour
 {
     public bool isChecked = true;
-    public GameObject eventReceiver;
-    public string functionName = "OnActivate";
-    bool mSeen, mLast;
-
-    public void OnClick() { isChecked = !isChecked; }
-
-    public void Update()
-    {
-        if (mSeen && mLast != isChecked)
-            (eventReceiver != null ? eventReceiver : gameObject).SendMessage(functionName, isChecked, SendMessageOptions.DontRequireReceiver);
-        mSeen = true;
-        mLast = isChecked;
-    }
 }
 
 // A change of sliderValue sends functionName with the new value to eventReceiver (this object when none), on the next frame.
