@@ -1,12 +1,9 @@
 // Issue 6's jobs (G7-G11, G13, the objects of G12) with one client in a room of a test server, and the rules they rest on.
 using System;
 using System.Collections;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using Fx = ParticleEffect.eParticleEffectType;
@@ -18,33 +15,15 @@ public class CombatTests : IDisposable
 
     public void Dispose() { PhotonNetwork.Disconnect(); }
 
-    void Until(Func<bool> done)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
-            host.Frame();
-            Thread.Sleep(5);
-        }
-    }
-
     // Alone in a deathmatch room (warmup), in gametest, landed wherever the player spawned.
     PlayerController Enter(string prefs = "{}")
     {
-        File.WriteAllText(Environment.GetEnvironmentVariable("PLAYERPREFS_FILE"), prefs);
-        host = TestHost.Start(null);
-        PhotonNetwork.playerName = "Ann";
-        string port = Environment.GetEnvironmentVariable("PHOTON_PORT");
-        Environment.SetEnvironmentVariable("PHOTON_PORT", Server.Port.ToString());
-        PhotonNetwork.ConnectUsingSettings("1.0");
-        Environment.SetEnvironmentVariable("PHOTON_PORT", port);
-        Until(() => PhotonNetwork.connected);
+        host = TestHost.Connect(Server, prefs);
         PhotonNetwork.CreateRoom(null, true, true, 6, new Hashtable { { "roundTime", 300 }, { "minPlayers", 2 }, { "gamemode", GameLogicManager.eGameMode.deathmatch } }, null);
-        Until(() => PhotonNetwork.room != null);
+        TestHost.Until(host, () => PhotonNetwork.room != null);
         PhotonNetwork.isMessageQueueRunning = false;
         GameFacade.LoadScene("gametest");
-        Until(() => GameFacade.localPlayer != null);
+        TestHost.Until(host, () => GameFacade.localPlayer != null);
         host.Wait(2f);
         MouseLook.sensitivityValue = 0.5f;
         MouseLook.mouseInverted = false;
@@ -77,15 +56,6 @@ public class CombatTests : IDisposable
         victim.photonView.RPC("RPC_UserShot", PhotonTargets.All, by.photonView.viewID, weapon, "s", damage);
     }
 
-    static string Log(Action act)
-    {
-        StringWriter log = new StringWriter();
-        TextWriter old = Console.Out;
-        Console.SetOut(log);
-        try { act(); } finally { Console.SetOut(old); }
-        return log.ToString();
-    }
-
     static bool Live(Fx type) { return GameFacade.poolManager.GetComponentsInChildren<ParticleEffect>().Any(e => e.fxType == type); }
 
     static int Decals() { return Find<Edelweiss.DecalSystem.DS_Decals>().Projectors.Count; }
@@ -95,7 +65,7 @@ public class CombatTests : IDisposable
     {
         PlayerController me = Enter();
         FPSWalkerEnhanced walker = me.fpsWalker;
-        string log = Log(() => Put(me, Scenes.HighSpawn, 2.5f));
+        string log = TestHost.Log(() => Put(me, Scenes.HighSpawn, 2.5f));
         Assert.True(float.Parse(Regex.Match(log, "Ouch! Fell ([0-9.]+)").Groups[1].Value) > 18);
         Put(me, new Vector3(0, 1, 0));
         host.Run("hold W 0.5\nhold D 0.5");
@@ -462,9 +432,9 @@ public class CombatTests : IDisposable
     public void FallAlertOnlyWhenLandingMoreThanTheThresholdBelowTheStart()
     {
         PlayerController me = Enter();
-        Assert.DoesNotContain("Ouch", Log(() => Put(me, new Vector3(0, 10.5f, 0), 1.5f)));
+        Assert.DoesNotContain("Ouch", TestHost.Log(() => Put(me, new Vector3(0, 10.5f, 0), 1.5f)));
         Assert.True(me.fpsWalker.IsGrounded());
-        Assert.Contains("Ouch! Fell 1", Log(() => Put(me, new Vector3(0, 12.5f, 0), 1.5f)));
+        Assert.Contains("Ouch! Fell 1", TestHost.Log(() => Put(me, new Vector3(0, 12.5f, 0), 1.5f)));
     }
 
     class Near : System.Collections.Generic.IEqualityComparer<Vector3>, System.Collections.Generic.IEqualityComparer<float>

@@ -1,11 +1,8 @@
 // The game scene's jobs (G1-G6, G12 players) through the host, and the rules they rest on.
 using System;
 using System.Collections;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using State = GameLogicManager.eState;
@@ -18,28 +15,9 @@ public class GameTests : IDisposable
 
     public void Dispose() { PhotonNetwork.Disconnect(); }
 
-    // Frames until done (the network runs in real time), failing after that many real seconds.
-    void Until(Func<bool> done, double seconds = 10)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
-            host.Frame();
-            Thread.Sleep(5);
-        }
-    }
-
     void Connect()
     {
-        File.WriteAllText(Environment.GetEnvironmentVariable("PLAYERPREFS_FILE"), prefs);
-        host = TestHost.Start(null);
-        PhotonNetwork.playerName = "Ann";
-        string port = Environment.GetEnvironmentVariable("PHOTON_PORT");
-        Environment.SetEnvironmentVariable("PHOTON_PORT", Server.Port.ToString());
-        PhotonNetwork.ConnectUsingSettings("1.0");
-        Environment.SetEnvironmentVariable("PHOTON_PORT", port);
-        Until(() => PhotonNetwork.connected);
+        host = TestHost.Connect(Server, prefs);
     }
 
     // A new room with these properties, then into its map as the match window goes.
@@ -47,7 +25,7 @@ public class GameTests : IDisposable
     {
         Connect();
         PhotonNetwork.CreateRoom(null, true, true, 6, new Hashtable { { "roundTime", roundTime }, { "minPlayers", minPlayers }, { "map", map }, { "gamemode", (GameLogicManager.eGameMode)mode } }, null);
-        Until(() => PhotonNetwork.room != null);
+        TestHost.Until(host, () => PhotonNetwork.room != null);
         Load(map);
     }
 
@@ -55,7 +33,7 @@ public class GameTests : IDisposable
     {
         PhotonNetwork.isMessageQueueRunning = false;
         GameFacade.LoadScene(map);
-        Until(() => Application.loadedLevelName == map && GameFacade.localPlayer != null);
+        TestHost.Until(host, () => Application.loadedLevelName == map && GameFacade.localPlayer != null);
     }
 
     string Screen() { host.Wait(0.05f); return host.Execute("screen"); }
@@ -234,7 +212,7 @@ public class GameTests : IDisposable
         GameFacade.gameLogicManager.photonView.RPC("SwitchState", PhotonTargets.All, (int)State.finished, PhotonNetwork.time);
         Assert.Contains("UIRoundResults(Clone)/WinnerLabel: Winner: Ann", Screen());
         host.Execute("send UIRoundResults(Clone) OnMenuButton");
-        Until(() => Application.loadedLevelName == "mainmenu");
+        TestHost.Until(host, () => Application.loadedLevelName == "mainmenu");
     }
 
     [Fact]
@@ -322,49 +300,31 @@ public class GameTests : IDisposable
     [Fact]
     public void OtherClientsPlayerMirrorsItAndLeavesWithAChatLine()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests-b-" + Environment.ProcessId);
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "prefs.json"), "{\"model\":1,\"skin\":4}");
-        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --scene menu") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-        info.Environment["PHOTON_PORT"] = Server.Port.ToString();
-        info.Environment["PLAYERPREFS_FILE"] = Path.Combine(dir, "prefs.json");
-        info.Environment["PLAYERIO_DATA"] = Path.Combine(dir, "playerio.json");
-        using Process other = Process.Start(info);
-        other.OutputDataReceived += (s, e) => { };
-        other.ErrorDataReceived += (s, e) => { };
-        other.BeginOutputReadLine();
-        other.BeginErrorReadLine();
-        other.StandardInput.Write("wait 1\nsend MenuController OnLobbyCreateRoomButton\nwait 0.3\nsend InputPrompt(Clone) OnApplyButton\n");
-        try
-        {
-            Connect();
-            Until(() => PhotonNetwork.GetRoomList().Length > 0, 20);
-            new GameObject("hold", typeof(HoldEvents));
-            PhotonNetwork.JoinRandomRoom();
-            Until(() => PhotonNetwork.room != null);
-            Load("gametest");
-            PlayerInfo girl = null;
-            Until(() => (girl = GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<PlayerInfo>()).FirstOrDefault(p => !p.isMine)) != null);
-            Assert.Equal("SpaceGirl(Clone)", girl.name);
-            Assert.Equal("SpaceGirlSkin4", Skin(girl));
-            Until(() => girl.GetComponent<PlayerAnimation>().currentAnimation == "StayGun");
-            Assert.True(girl.weaponController.possibleWeapons[0].remoteTransform.gameObject.activeSelf);
-            Until(() => GameFacade.gameLogicManager.state == State.round);
+        using Peer other = new Peer(Server.Port, "menu", "{\"model\":1,\"skin\":4}");
+        other.Ask("wait 1\nsend MenuController OnLobbyCreateRoomButton\nwait 0.3\nsend InputPrompt(Clone) OnApplyButton");
+        Connect();
+        TestHost.Until(host, () => PhotonNetwork.GetRoomList().Length > 0, "the other client's room");
+        new GameObject("hold", typeof(HoldEvents));
+        PhotonNetwork.JoinRandomRoom();
+        TestHost.Until(host, () => PhotonNetwork.room != null);
+        Load("gametest");
+        PlayerInfo girl = null;
+        TestHost.Until(host, () => (girl = GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<PlayerInfo>()).FirstOrDefault(p => !p.isMine)) != null);
+        Assert.Equal("SpaceGirl(Clone)", girl.name);
+        Assert.Equal("SpaceGirlSkin4", Skin(girl));
+        TestHost.Until(host, () => girl.GetComponent<PlayerAnimation>().currentAnimation == "StayGun");
+        Assert.True(girl.weaponController.possibleWeapons[0].remoteTransform.gameObject.activeSelf);
+        TestHost.Until(host, () => GameFacade.gameLogicManager.state == State.round);
 
-            Vector3 start = girl.transform.position;
-            other.StandardInput.Write("look 0 4\nhold W 2\n");
-            Until(() => (girl.transform.position - start).magnitude > 1 && girl.GetComponent<PlayerAnimation>().currentAnimation == "RunGun");
-            Until(() => Vector3.Angle(girl.playerSync.spine.up, girl.transform.up) > 5);
+        Vector3 start = girl.transform.position;
+        other.Ask("look 0 4\nhold W 2");
+        TestHost.Until(host, () => (girl.transform.position - start).magnitude > 1 && girl.GetComponent<PlayerAnimation>().currentAnimation == "RunGun");
+        TestHost.Until(host, () => Vector3.Angle(girl.playerSync.spine.up, girl.transform.up) > 5);
 
-            string name = girl.photonView.owner.name;
-            girl.photonView.RPC("RPC_UserShot", PhotonTargets.All, Me.photonView.viewID, 0, "k1", 100);
-            Until(() => MagicChat.SP.messages.Any(m => m.Contains("Ann") && m.Contains(name)));
-            other.StandardInput.Write("quit\n");
-            Until(() => MagicChat.SP.messages.Contains("Player disconnected: " + name));
-        }
-        finally
-        {
-            if (!other.WaitForExit(5000)) other.Kill();
-        }
+        string name = girl.photonView.owner.name;
+        girl.photonView.RPC("RPC_UserShot", PhotonTargets.All, Me.photonView.viewID, 0, "k1", 100);
+        TestHost.Until(host, () => MagicChat.SP.messages.Any(m => m.Contains("Ann") && m.Contains(name)));
+        other.Dispose();
+        TestHost.Until(host, () => MagicChat.SP.messages.Contains("Player disconnected: " + name));
     }
 }

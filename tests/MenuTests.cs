@@ -30,15 +30,6 @@ public class MenuTests
 
     static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }
 
-    static string Log(Action act)
-    {
-        StringWriter log = new StringWriter();
-        TextWriter old = Console.Out;
-        Console.SetOut(log);
-        try { act(); } finally { Console.SetOut(old); }
-        return log.ToString();
-    }
-
     [Fact]
     public void MainMenuOpensMatchAndOptionsAndExitsOnlyAfterYes()
     {
@@ -273,13 +264,13 @@ public class MenuTests
     {
         HostConsole host = Fresh("menu");
         PhotonNetwork.playerName = "Neo";
-        string log = Log(() => host.Run("send WebsiteButton OnClick\nsend MainMenuButton OnClick\nwait 0.1"));
+        string log = TestHost.Log(() => host.Run("send WebsiteButton OnClick\nsend MainMenuButton OnClick\nwait 0.1"));
         Assert.Contains("OpenURL: " + GameFacade.more_games_url, log);
         Assert.Equal("mainmenu", Application.loadedLevelName);
         Assert.Contains("ConnectedAsLabel: Connected as Neo", Screen(host));
 
         Open(UIMainMenuWindow.PREFAB_PATH);
-        log = Log(() => host.Execute("send MoreGamesButton OnClick"));
+        log = TestHost.Log(() => host.Execute("send MoreGamesButton OnClick"));
         Assert.Contains("ExternalEval: window.open('" + GameFacade.more_games_url + "', '_blank')", log);
     }
 

@@ -17,44 +17,6 @@ using Xunit;
 // line by line through its standard input. The room server runs in-process on a free port.
 public class NetworkTests : IDisposable
 {
-    // The host program as a second client: Ask sends a command and returns what it printed.
-    sealed class Peer : IDisposable
-    {
-        readonly Process proc;
-        readonly string dir = Directory.CreateTempSubdirectory("game-peer").FullName;
-        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
-
-        public Peer(int port, string scene)
-        {
-            ProcessStartInfo psi = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
-            { RedirectStandardInput = true, RedirectStandardOutput = true };
-            foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--scene", scene }) psi.ArgumentList.Add(a);
-            psi.Environment["PHOTON_PORT"] = port.ToString();
-            psi.Environment["PLAYERPREFS_FILE"] = Path.Combine(dir, "prefs.json");
-            psi.Environment["PLAYERIO_DATA"] = Path.Combine(dir, "playerio.json");
-            proc = Process.Start(psi);
-            proc.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
-            proc.BeginOutputReadLine();
-        }
-
-        public string Ask(string cmd)
-        {
-            proc.StandardInput.WriteLine(cmd + "\nshow -");
-            StringBuilder sb = new StringBuilder();
-            string line;
-            while (lines.TryTake(out line, 10000) && line != "no active object -") sb.AppendLine(line);
-            return sb.ToString();
-        }
-
-        public void Dispose()
-        {
-            try { proc.StandardInput.WriteLine("quit"); }
-            catch (IOException) { }
-            if (!proc.WaitForExit(5000)) proc.Kill();
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
-        }
-    }
-
     class Recorder : MonoBehaviour
     {
         public static readonly List<string> log = new List<string>();
@@ -111,18 +73,6 @@ public class NetworkTests : IDisposable
         UnityEngine.Object.DontDestroyOnLoad(go);
     }
 
-    // Runs frames (the network is pumped there) until done, failing after a timeout.
-    void Until(Func<bool> done, string what, double seconds = 15)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out waiting for " + what);
-            host.Frame();
-            Thread.Sleep(5);
-        }
-    }
-
     string Screen() { return host.Execute("screen"); }
 
     static int Count(string sceneText) { return Regex.Matches(sceneText, @"^  ClickToDestroy\(Clone\)$", RegexOptions.Multiline).Count; }
@@ -136,9 +86,9 @@ public class NetworkTests : IDisposable
         Peer peer = StartPeer("networktest");
         Start(null);
         PhotonNetwork.ConnectUsingSettings("1");
-        Until(() => PhotonNetwork.countOfRooms == 1, "the peer's room");
+        TestHost.Until(host, () => PhotonNetwork.countOfRooms == 1, "the peer's room");
         PhotonNetwork.JoinRandomRoom();
-        Until(() => PhotonNetwork.room != null, "joining the peer's room");
+        TestHost.Until(host, () => PhotonNetwork.room != null, "joining the peer's room");
         return peer;
     }
 
@@ -148,7 +98,7 @@ public class NetworkTests : IDisposable
         Serve();
         Peer peer = StartPeer("mainmenu");
         Start("mainmenu");
-        Until(() => Screen().Contains("Players online: 2"), "both clients counted");
+        TestHost.Until(host, () => Screen().Contains("Players online: 2"), "both clients counted");
         Assert.Contains("ConnectedAsLabel: Connected as " + GameFacade.username, Screen());
         Assert.Contains("Rooms online: 0", Screen());
         Assert.Matches(@"\[PING \d+ms\]", Screen());
@@ -158,15 +108,15 @@ public class NetworkTests : IDisposable
     public void ConnectionRefusedShowsTheCauseAndReconnectTriesAgain()
     {
         Start("mainmenu");
-        Until(() => Screen().Contains("MessageReconnect(Clone)/Label: Can't connect to the server or server is full!"), "the default cause");
+        TestHost.Until(host, () => Screen().Contains("MessageReconnect(Clone)/Label: Can't connect to the server or server is full!"), "the default cause");
 
         Serve(1);
         host.Execute("send MessageReconnect OnApplyButton");
-        Until(() => Screen().Contains("Players online: 1"), "connecting after Reconnect");
+        TestHost.Until(host, () => Screen().Contains("Players online: 1"), "connecting after Reconnect");
         Assert.DoesNotContain("MessageReconnect", Screen());
 
         Peer peer = StartPeer("mainmenu");
-        Until(() => peer.Ask("screen").Contains("MessageReconnect(Clone)/Label: Server is full! Try again later."), "the peer refused past the limit");
+        TestHost.Until(host, () => peer.Ask("screen").Contains("MessageReconnect(Clone)/Label: Server is full! Try again later."), "the peer refused past the limit");
     }
 
     [Fact]
@@ -174,9 +124,9 @@ public class NetworkTests : IDisposable
     {
         Serve();
         Start("mainmenu");
-        Until(() => Screen().Contains("Players online"), "the match window");
+        TestHost.Until(host, () => Screen().Contains("Players online"), "the match window");
         host.Execute("send UIMatch OnQuickPlayButton");
-        Until(() => GameFacade.mapList.Contains(Application.loadedLevelName), "the created room's map");
+        TestHost.Until(host, () => GameFacade.mapList.Contains(Application.loadedLevelName), "the created room's map");
         Hashtable props = PhotonNetwork.room.customProperties;
         string map = (string)props["map"];
         Assert.Contains(map, GameFacade.mapList);
@@ -185,14 +135,14 @@ public class NetworkTests : IDisposable
         Assert.Equal(GameLogicManager.eGameMode.deathmatch, (GameLogicManager.eGameMode)(int)props["gamemode"]);
 
         Peer peer = StartPeer("mainmenu");
-        Until(() => peer.Ask("screen").Contains("Players online"), "the peer's match window");
+        TestHost.Until(host, () => peer.Ask("screen").Contains("Players online"), "the peer's match window");
         peer.Ask("send UIMatch OnQuickPlayButton");
         PhotonView[] players = null;
-        Until(() => (players = EngineHost.LiveObjects.Select(g => g.GetComponent<PhotonView>()).Where(v => v != null && v.instantiationId != 0).ToArray()).Length == 2,
+        TestHost.Until(host, () => (players = EngineHost.LiveObjects.Select(g => g.GetComponent<PhotonView>()).Where(v => v != null && v.instantiationId != 0).ToArray()).Length == 2,
             "the other player's object");
         Assert.Equal(new[] { true, false }, players.Select(v => v.isMine).OrderBy(m => !m));
         Assert.Equal(Recorder.joined, players.Single(v => !v.isMine).owner);
-        Until(() => peer.Ask("scene").StartsWith("scene " + map), "the peer in the same map");
+        TestHost.Until(host, () => peer.Ask("scene").StartsWith("scene " + map), "the peer in the same map");
     }
 
     [Fact]
@@ -201,19 +151,19 @@ public class NetworkTests : IDisposable
         Serve();
         Peer peer = StartPeer("mainmenu");
         Start("mainmenu");
-        Until(() => Screen().Contains("Players online: 2"), "both clients");
+        TestHost.Until(host, () => Screen().Contains("Players online: 2"), "both clients");
         host.Run("type UIMatch/PinInput 12345\nsend UIMatch OnJoinPrivateButton");
         Assert.Contains("Message(Clone)/Label: Incorrect pin code!", Screen());
         host.Run("send Message OnApplyButton\ntype UIMatch/PinInput 000000\nsend UIMatch OnJoinPrivateButton");
-        Until(() => Screen().Contains("Message(Clone)/Label: Error: room is full or doesn't exists"), "the join failure");
+        TestHost.Until(host, () => Screen().Contains("Message(Clone)/Label: Error: room is full or doesn't exists"), "the join failure");
 
         string pin = null;
-        Until(() => (pin = Regex.Match(peer.Ask("screen"), @"PinLabel: (\d{6})").Groups[1].Value).Length == 6, "the peer's pin");
+        TestHost.Until(host, () => (pin = Regex.Match(peer.Ask("screen"), @"PinLabel: (\d{6})").Groups[1].Value).Length == 6, "the peer's pin");
         peer.Ask("check UIMatch/VisibleCheckbox off\nsend UIMatch OnCreatePrivateButton");
-        Until(() => PhotonNetwork.countOfRooms == 1, "the private room");
+        TestHost.Until(host, () => PhotonNetwork.countOfRooms == 1, "the private room");
         Assert.Empty(PhotonNetwork.GetRoomList());
         host.Run("send Message OnApplyButton\ntype UIMatch/PinInput " + pin + "\nsend UIMatch OnJoinPrivateButton");
-        Until(() => GameFacade.mapList.Contains(Application.loadedLevelName), "joining by pin");
+        TestHost.Until(host, () => GameFacade.mapList.Contains(Application.loadedLevelName), "joining by pin");
         Assert.Equal(pin, PhotonNetwork.room.name);
         Assert.Equal((string)PhotonNetwork.room.customProperties["map"], Application.loadedLevelName);
     }
@@ -222,16 +172,16 @@ public class NetworkTests : IDisposable
     public void LobbyRetriesTheConnectionListsTheRoomAndJoinsIt()
     {
         Start("lobby");
-        Until(() => EngineHost.GuiText.Contains("Connection failed. Check setup"), "the failure text");
+        TestHost.Until(host, () => EngineHost.GuiText.Contains("Connection failed. Check setup"), "the failure text");
         Serve();
         Peer peer = StartPeer("lobby");
-        Until(() => peer.Ask("screen").Contains("users are online"), "the peer connected");
+        TestHost.Until(host, () => peer.Ask("screen").Contains("users are online"), "the peer connected");
         peer.Ask("field 2 alpha\nclick Create Room");
 
         host.Execute("click Try Again");
-        Until(() => EngineHost.GuiText.Contains("alpha 1/10"), "the room list");
+        TestHost.Until(host, () => EngineHost.GuiText.Contains("alpha 1/10"), "the room list");
         host.Execute("click Join");
-        Until(() => PhotonNetwork.room != null && Application.loadedLevelName == "gametest", "joining alpha");
+        TestHost.Until(host, () => PhotonNetwork.room != null && Application.loadedLevelName == "gametest", "joining alpha");
         Assert.Equal("alpha", PhotonNetwork.room.name);
         Assert.Equal(300, PhotonNetwork.room.customProperties["roundTime"]);
     }
@@ -242,19 +192,19 @@ public class NetworkTests : IDisposable
         Serve();
         Start("networktest");
         InputToEvent.inputHitPos = Vector3.zero;
-        Until(() => PhotonNetwork.room != null, "TestBase's room");
+        TestHost.Until(host, () => PhotonNetwork.room != null, "TestBase's room");
         Peer peer = StartPeer("networktest");
-        Until(() => Recorder.joined != null, "the peer joining");
+        TestHost.Until(host, () => Recorder.joined != null, "the peer joining");
 
         peer.Ask("send ManualPhotonViewAllocator AllocateManualPhotonView");
         int id = Recorder.joined.ID * 1000 + 1;
-        Until(() => Clones().Length == 1, "the peer's manual view");
+        TestHost.Until(host, () => Clones().Length == 1, "the peer's manual view");
         Assert.Equal(id, Clones()[0].GetPhotonView().viewID);
         host.Execute("mouse left");
         Assert.Contains("ViewID " + id + " InstID 0 Lvl 0 remote", EngineHost.GuiText);
-        Until(() => Clones().Length == 0 && Count(peer.Ask("scene")) == 0, "destroyed on both");
+        TestHost.Until(host, () => Clones().Length == 0 && Count(peer.Ask("scene")) == 0, "destroyed on both");
         peer.Ask("send ManualPhotonViewAllocator AllocateManualPhotonView");
-        Until(() => Clones().Length == 1, "the id allocated again");
+        TestHost.Until(host, () => Clones().Length == 1, "the id allocated again");
         Assert.Equal(id, Clones()[0].GetPhotonView().viewID);
 
         Assert.Matches(@"Time Offset: -?\d+", EngineHost.GuiText);
@@ -270,20 +220,20 @@ public class NetworkTests : IDisposable
     {
         Serve();
         Start("networktest");
-        Until(() => PhotonNetwork.room != null, "TestBase's room");
+        TestHost.Until(host, () => PhotonNetwork.room != null, "TestBase's room");
         PhotonView view = PhotonView.Find(1);
         view.RPC("InstantiateRpc", PhotonTargets.AllBuffered, 101);
         view.RPC("InstantiateRpc", PhotonTargets.All, 102);
         PhotonNetwork.Instantiate(Scenes.ClickToDestroyPrefab, Vector3.zero, Quaternion.identity, 0);
         Peer later = StartPeer("networktest");
-        Until(() => Recorder.joined != null, "the later joiner");
+        TestHost.Until(host, () => Recorder.joined != null, "the later joiner");
         view.RPC("InstantiateRpc", PhotonNetwork.player, 105);
         view.RPC("InstantiateRpc", PhotonTargets.Others, 103);
         view.RPC("InstantiateRpc", Recorder.joined, 104);
 
         // The later joiner gets the buffered RPC and the instantiation, then the two sent to it; not the unbuffered one.
         int seen = 0;
-        Until(() => (seen = Count(later.Ask("scene"))) >= 4, "the later joiner's copies");
+        TestHost.Until(host, () => (seen = Count(later.Ask("scene"))) >= 4, "the later joiner's copies");
         Assert.Equal(4, seen);
         Assert.Equal(new[] { 101, 102, 105 }, Clones().Select(c => c.GetPhotonView().viewID).Where(i => i < 1000).OrderBy(i => i));
     }
@@ -294,15 +244,15 @@ public class NetworkTests : IDisposable
         Peer peer = JoinPeerRoom();
         Assert.False(PhotonNetwork.isMasterClient);
         PhotonNetwork.Instantiate(Scenes.ClickToDestroyPrefab, Vector3.zero, Quaternion.identity, 0);
-        Until(() => Count(peer.Ask("scene")) == 1, "the peer seeing the object");
+        TestHost.Until(host, () => Count(peer.Ask("scene")) == 1, "the peer seeing the object");
         PhotonNetwork.LeaveRoom();
-        Until(() => PhotonNetwork.room == null, "leaving");
-        Until(() => Count(peer.Ask("scene")) == 0, "the leaver's object removed");
+        TestHost.Until(host, () => PhotonNetwork.room == null, "leaving");
+        TestHost.Until(host, () => Count(peer.Ask("scene")) == 0, "the leaver's object removed");
 
         PhotonNetwork.JoinRandomRoom();
-        Until(() => PhotonNetwork.room != null, "joining again");
+        TestHost.Until(host, () => PhotonNetwork.room != null, "joining again");
         peer.Dispose();
-        Until(() => PhotonNetwork.isMasterClient, "the master switch");
+        TestHost.Until(host, () => PhotonNetwork.isMasterClient, "the master switch");
         Assert.Equal(new[] { "master " + PhotonNetwork.player.ID, "left 1" }, Recorder.log);
     }
 
@@ -313,21 +263,21 @@ public class NetworkTests : IDisposable
         StartPeer("networktest");
         Start(null);
         PhotonNetwork.ConnectUsingSettings("1");
-        Until(() => PhotonNetwork.GetRoomList().Length == 1, "the peer's room");
+        TestHost.Until(host, () => PhotonNetwork.GetRoomList().Length == 1, "the peer's room");
         string name = PhotonNetwork.GetRoomList()[0].name;
         PhotonNetwork.JoinRoom("missing");
-        Until(() => Recorder.log.Count == 1, "a failure");
+        TestHost.Until(host, () => Recorder.log.Count == 1, "a failure");
         PhotonNetwork.CreateRoom(name, true, true, 4);
-        Until(() => Recorder.log.Count == 2, "a failure");
+        TestHost.Until(host, () => Recorder.log.Count == 2, "a failure");
 
         PhotonNetwork.Disconnect();
         PhotonNetwork.ConnectUsingSettings("2");
-        Until(() => PhotonNetwork.countOfPlayers > 0, "the other version's lobby");
+        TestHost.Until(host, () => PhotonNetwork.countOfPlayers > 0, "the other version's lobby");
         Assert.Equal(new[] { 1, 0 }, new[] { PhotonNetwork.countOfPlayers, PhotonNetwork.countOfRooms });
         PhotonNetwork.JoinRandomRoom();
-        Until(() => Recorder.log.Count == 3, "a failure");
+        TestHost.Until(host, () => Recorder.log.Count == 3, "a failure");
         PhotonNetwork.JoinRoom(name);
-        Until(() => Recorder.log.Count == 4, "a failure");
+        TestHost.Until(host, () => Recorder.log.Count == 4, "a failure");
         Assert.Equal(new[] { "join failed", "create failed", "random failed", "join failed" }, Recorder.log);
     }
 
@@ -340,11 +290,11 @@ public class NetworkTests : IDisposable
         view.viewID = 1;
         PhotonNetwork.isMessageQueueRunning = false;
         peer.Ask("send ManualPhotonViewAllocator AllocateManualPhotonView");
-        Until(() => Count(peer.Ask("scene")) == 1, "the peer sending");
+        TestHost.Until(host, () => Count(peer.Ask("scene")) == 1, "the peer sending");
         Thread.Sleep(300);
         host.Wait(0.3f);
         Assert.Empty(Clones());
         PhotonNetwork.isMessageQueueRunning = true;
-        Until(() => Clones().Length == 1, "the held RPC");
+        TestHost.Until(host, () => Clones().Length == 1, "the held RPC");
     }
 }
