@@ -20,8 +20,6 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Managers/SoundPlayer", Sounds);
     }
 
-    static Material Mat(string name) { return new Material((Shader)null) { name = name }; }
-
     static GameObject Thing(string name, Transform parent, Vector3 at, Vector3 size, string layer, bool trigger, params System.Type[] components)
     {
         GameObject go = Go(name, parent, components);

@@ -109,8 +109,7 @@ public static partial class Scenes
         sounds.respawnSound = "respawn";
 
         PlayerInfo info = root.GetComponent<PlayerInfo>();
-        info.skins = new Material[7];
-        for (int i = 0; i < info.skins.Length; i++) info.skins[i] = new Material((Shader)null) { name = name + "Skin" + i };
+        info.skins = Skins(name);
 
         PlayerController pc = root.GetComponent<PlayerController>();
         pc.body = Add<MeshRenderer>("body", t).gameObject;
@@ -167,7 +166,7 @@ public static partial class Scenes
         w.ammoCount = ammo;
         w.soundName = sound;
         Go("shootPoint", w.transform).transform.localPosition = Vector3.forward;
-        Add<MeshRenderer>("Body_01", w.transform).material = new Material((Shader)null) { name = name };
+        Add<MeshRenderer>("Body_01", w.transform).material = Mat(name);
         w.remoteTransform = Go(name + "Remote", hands).transform;
         w.remoteShootPoint = Go("shootPoint", w.remoteTransform).transform;
         w.remoteShootPoint.localPosition = Vector3.forward;

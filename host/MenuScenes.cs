@@ -80,8 +80,7 @@ public static partial class Scenes
     static GameObject CustomizeWindow()
     {
         UICustomizeCharacter w = Add<UICustomizeCharacter>("UICustomizeCharacter", null);
-        Material[] skins = new Material[7];
-        for (int i = 0; i < skins.Length; i++) skins[i] = new Material((Shader)null) { name = "Skin" + i };
+        Material[] skins = Skins("");
         UIModel[] models = { Model(w.transform, "WarriorModel", "", skins), Model(w.transform, "GirlModel", PlayerIOManager.INAPP_MODEL_GIRL, skins) };
         w.models = new[] { models[0].gameObject, models[1].gameObject };
         w.colorButtons = new UIColorButton[skins.Length];

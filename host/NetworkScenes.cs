@@ -28,8 +28,7 @@ public static partial class Scenes
         w.pinLabel = Label(t, "PinLabel", "");
         w.inputPin = Add<UIInput>("PinInput", t);
         w.visibleCheckbox = Add<UICheckbox>("VisibleCheckbox", t);
-        w.skins = new Material[7];
-        for (int i = 0; i < w.skins.Length; i++) w.skins[i] = new Material((Shader)null) { name = "Skin" + i };
+        w.skins = Skins("");
         w.models = new[] { Model(t, "WarriorModel", "", w.skins).gameObject, Model(t, "GirlModel", PlayerIOManager.INAPP_MODEL_GIRL, w.skins).gameObject };
         return Buttons(t, w.gameObject, "QuickPlay:OnQuickPlayButton", "CreatePrivate:OnCreatePrivateButton",
             "JoinPrivate:OnJoinPrivateButton", "Back:OnBackButton", "Customize:OnCustomize");

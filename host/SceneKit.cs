@@ -13,6 +13,16 @@ public static class SceneKit
 
     public static T Add<T>(string name, Transform parent) where T : Component { return Go(name, parent, typeof(T)).GetComponent<T>(); }
 
+    public static Material Mat(string name) { return new Material((Shader)null) { name = name }; }
+
+    // The seven skins (0..6) players and model previews choose from.
+    public static Material[] Skins(string prefix)
+    {
+        Material[] skins = new Material[7];
+        for (int i = 0; i < skins.Length; i++) skins[i] = Mat(prefix + "Skin" + i);
+        return skins;
+    }
+
     public static UILabel Label(Transform parent, string name, string text)
     {
         UILabel label = Add<UILabel>(name, parent);

@@ -141,14 +141,7 @@ namespace PlayerIOClient
     {
         internal static string SimpleId(string username) { return "simple" + username; }
 
-        internal static string Path()
-        {
-            string env = Environment.GetEnvironmentVariable("PLAYERIO_DATA");
-            if (!string.IsNullOrEmpty(env)) return env;
-            string settings = EngineHost.SettingsPath("host.json"), file = null;
-            if (File.Exists(settings)) file = (string)JsonNode.Parse(File.ReadAllText(settings))?["PlayerIODataFile"];
-            return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(settings) ?? "", file ?? "PlayerIO.json");
-        }
+        internal static string Path() { return EngineHost.SettingsFile("PLAYERIO_DATA", "PlayerIODataFile", "PlayerIO.json"); }
 
         internal static JsonObject Load()
         {

@@ -123,7 +123,8 @@ namespace UnityEngine
 
         public static string SettingsPath(string file) { return Path.Combine(AppContext.BaseDirectory, "settings", file); }
 
-        internal static string SettingsFile(string envVar, string key, string fallback)
+        // A file named in host.json (relative to the settings folder), unless the environment variable names one.
+        public static string SettingsFile(string envVar, string key, string fallback)
         {
             string env = Environment.GetEnvironmentVariable(envVar);
             if (!string.IsNullOrEmpty(env)) return env;
