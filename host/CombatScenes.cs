@@ -87,9 +87,9 @@ public static partial class Scenes
         rt.openMaterial = Mat("RotatingOn");
         rt.renderer.sharedMaterial = rt.closeMaterial = Mat("RotatingOff");
 
-        // A lift by the west wall: it stops about 1 short of a waypoint, its top just below the floor, then 12 up (off it west is the death zone).
+        // A lift by the west wall: it stops about 1 short of a waypoint, its top level with the floor, then 12 up.
         MovingPlatform lift = View<MovingPlatform>(Thing("MovingPlatform", level, Vector3.zero, new Vector3(4, 0.5f, 4), "Map", false), 23);
-        lift.WayPoints = new[] { new Vector3(-27, -1.3f, 10), new Vector3(-27, 12.75f, 10) };
+        lift.WayPoints = new[] { new Vector3(-27, -1.25f, 10), new Vector3(-27, 12.75f, 10) };
         GameObject top = Thing("PlatformTrigger", lift.transform, Vector3.zero, new Vector3(4, 2.5f, 4), "Triggers", true, typeof(MovingPlatformTrigger));
         top.transform.localPosition = new Vector3(0, 1.25f, 0);
 

@@ -83,7 +83,7 @@ public static partial class Scenes
         gui.ammoSprite = Add<UISprite>("AmmoSprite", t);
         gui.healthSprite = Add<UISprite>("HealthSprite", t);
         gui.damageIndicator = Add<UITexture>("DamageIndicator", t);
-        gui.A10Logo = Add<UITexture>("A10Logo", t).gameObject;
+        gui.A10Logo = Add<UITexture>("Logo", t).gameObject;
         gui.damageTexture = Texture("damage", 1024, 768);
         gui.hitTexture = Texture("hitmark", 32, 32);
         gui.crossHairTexture = Texture("crosshair", 32, 32);

@@ -74,7 +74,7 @@ public class HostConsole
                 case "check": return Widget<UICheckbox>(args[0], w => w.isChecked = args[1] == "on" || args[1] == "true" || args[1] == "1");
                 case "slide": return Widget<UISlider>(args[0], w => w.sliderValue = Num(args[1]));
                 case "key": EngineHost.PressKey(Key(args[0])); Frame(); EngineHost.ReleaseKey(Key(args[0])); return string.Empty;
-                case "hold": EngineHost.PressKey(Key(args[0])); Wait(Num(args[1])); EngineHost.ReleaseKey(Key(args[0])); return string.Empty;
+                case "hold": return Hold(args[0].Split('+').Select(Key).ToArray(), Num(args[1]));
                 case "mouse": EngineHost.MouseButton(Button(args[0]), true); Frame(); EngineHost.MouseButton(Button(args[0]), false); return string.Empty;
                 case "look": EngineHost.MoveMouse(Num(args[0]), Num(args[1])); return string.Empty;
                 case "scroll": EngineHost.Scroll(Num(args[0])); return string.Empty;
@@ -112,6 +112,14 @@ public class HostConsole
         if (s.Equals("esc", StringComparison.OrdinalIgnoreCase)) return KeyCode.Escape;
         if (!char.IsDigit(s[0]) && Enum.TryParse(s, true, out KeyCode k)) return k;
         throw new FormatException("no key " + s);
+    }
+
+    string Hold(KeyCode[] keys, float seconds)
+    {
+        foreach (KeyCode k in keys) EngineHost.PressKey(k);
+        Wait(seconds);
+        foreach (KeyCode k in keys) EngineHost.ReleaseKey(k);
+        return string.Empty;
     }
 
     static int Button(string s)

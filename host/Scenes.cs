@@ -35,7 +35,7 @@ public static partial class Scenes
         }
 
         AudioManager audio = Go("AudioManager", null, typeof(AudioSource), typeof(AudioManager)).GetComponent<AudioManager>();
-        audio.clips = new[] { new AudioClip("menu_music", 120f) };
+        audio.clips = new[] { new AudioClip("menu_music", 120f), new AudioClip("game_music", 120f) };
     }
 
     static GameObject ConnectingWindow()

@@ -94,6 +94,10 @@ public class CombatTests : IDisposable
             high = Mathf.Max(high, lift.transform.position.y);
         }
         Assert.True(high - low > 10);
+        TestHost.Until(host, () => lift.currentWayPoint == 1 && lift.transform.position.y < low + 0.01f, "the lift at its lower stop");
+        host.Run("hold D 0.5\nwait 1");
+        Assert.Equal(1, me.transform.position.y, new Near(0.01f));
+        Assert.True(me.transform.position.x > -24.5f && walker.IsGrounded());
 
         Put(me, Find<Jetpack>().transform.position + Vector3.up * 0.1f, 1f);
         Assert.True(walker.useJetpack);
@@ -303,7 +307,7 @@ public class CombatTests : IDisposable
         for (int i = 0; i < heights.Length; i++) { host.Frame(); heights[i] = lift.transform.position.y; }
         int[] starts = Enumerable.Range(1, heights.Length - 2).Where(i => heights[i] == heights[i - 1] && heights[i] != heights[i + 1]).ToArray();
         int n = starts.Length;
-        Assert.Equal(new[] { -0.4f, 11.85f }, new[] { heights[starts[n - 1]], heights[starts[n - 2]] }.OrderBy(h => h), new Near(0.11f));
+        Assert.Equal(new[] { -0.25f, 11.95f }, new[] { heights[starts[n - 1]], heights[starts[n - 2]] }.OrderBy(h => h), new Near(0.11f));
         Assert.InRange(starts[n - 1] - starts[n - 2], 88, 100);
     }
 

@@ -111,7 +111,8 @@ namespace UnityEngine
             nextName = null;
             Draw("button", text);
             string unused;
-            return Take(text, false, out unused);
+            int n = lines.FindAll(l => l == "[button] " + text).Count;
+            return Take(text, false, out unused) || Take(text + ":" + n, false, out unused);
         }
 
         internal static string TextField(string text, int maxLength)

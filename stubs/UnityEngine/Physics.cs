@@ -55,7 +55,7 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4, AllLayers = -1;
-        const float Eps = 1e-3f;
+        const float Eps = 1e-3f, Skin = 0.5f;
         static readonly int[] ignored = new int[32];
         static List<Collider[]> touching = new List<Collider[]>();
 
@@ -151,7 +151,8 @@ namespace UnityEngine
         }
 
         // Moves the collider's object per axis (x, z, y), each stopped at the first solid box in its way.
-        // Boxes it already overlaps do not stop it, so it can get out of them.
+        // Boxes it already overlaps do not stop it, so it can get out of them; but a character controller
+        // that has sunk less than Skin into the box it stands on is set back on its top.
         internal static CollisionFlags Sweep(Collider self, Vector3 motion, List<ControllerColliderHit> hits)
         {
             CollisionFlags flags = CollisionFlags.None;
@@ -164,16 +165,18 @@ namespace UnityEngine
             {
                 float d = At(motion, a);
                 if (d == 0) continue;
+                float reach = Mathf.Abs(d), sunk = !dynamicOnly && a == 1 && d < 0 ? Skin : Eps;
                 Collider by = null;
                 foreach (Collider o in solids)
                 {
                     Bounds b = o.bounds;
                     if (!Overlap(me, b, a, Eps)) continue;
                     float room = d > 0 ? At(b.min, a) - At(me.max, a) : At(me.min, a) - At(b.max, a);
-                    if (room < -Eps || room >= Mathf.Abs(d)) continue;
-                    d = d > 0 ? Mathf.Max(room, 0) : -Mathf.Max(room, 0);
+                    if (room < -sunk || room >= reach) continue;
+                    reach = room;
                     by = o;
                 }
+                d = d > 0 ? reach : -reach;
                 self.transform.position += Axis(a, d);
                 me.center += Axis(a, d);
                 if (by == null) continue;
