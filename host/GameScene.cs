@@ -98,8 +98,7 @@ public static partial class Scenes
         root.layer = LayerMask.NameToLayer("Characters");
         Transform t = root.transform;
         root.GetComponent<PhotonView>().observed = root.GetComponent<PlayerSync>();
-        root.animation.clips = new[] { new AnimationClip("StayGun", 1f), new AnimationClip("RunGun", 0.8f), new AnimationClip("Jump", 0.6f) };
-        root.animation.wrapMode = WrapMode.Loop;
+        root.animation.clips = new[] { new AnimationClip("StayGun"), new AnimationClip("RunGun"), new AnimationClip("Jump") };
 
         SoundsController sounds = root.GetComponent<SoundsController>();
         sounds.damageSound = "damage";

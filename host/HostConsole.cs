@@ -108,8 +108,6 @@ public class HostConsole
     {
         if (s.Length == 1 && char.IsDigit(s[0])) return KeyCode.Alpha0 + (s[0] - '0');
         if (s == "`") return KeyCode.BackQuote;
-        if (s.Equals("enter", StringComparison.OrdinalIgnoreCase)) return KeyCode.Return;
-        if (s.Equals("esc", StringComparison.OrdinalIgnoreCase)) return KeyCode.Escape;
         if (!char.IsDigit(s[0]) && Enum.TryParse(s, true, out KeyCode k)) return k;
         throw new FormatException("no key " + s);
     }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -28,20 +27,6 @@ public class CombatTests : IDisposable
         MouseLook.sensitivityValue = 0.5f;
         MouseLook.mouseInverted = false;
         return GameFacade.localPlayer.playerController;
-    }
-
-    // A copy of my player that this client takes for the player of another actor.
-    PlayerController Remote(int actor, string name, Vector3 at)
-    {
-        IDictionary players = (IDictionary)typeof(PhotonNetwork).GetField("players", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        players[actor] = new PhotonPlayer(actor, name, false);
-        PhotonView mine = GameFacade.localPlayer.photonView;
-        int id = mine.viewID;
-        mine.viewID = actor * 1000 + 1;
-        GameObject copy = (GameObject)UnityEngine.Object.Instantiate(mine.gameObject, at, Quaternion.identity);
-        mine.viewID = id;
-        host.Wait(0.05f);
-        return copy.GetComponent<PlayerController>();
     }
 
     void Put(Component c, Vector3 at, float wait = 0.3f) { c.transform.position = at; host.Wait(wait); }
@@ -110,7 +95,7 @@ public class CombatTests : IDisposable
     {
         PlayerController me = Enter();
         Put(me, new Vector3(0, 1, 0));
-        PlayerController bob = Remote(2, "Bob", new Vector3(0, 1, 8));
+        PlayerController bob = TestHost.Remote<PlayerController>(host, 2, "Bob", new Vector3(0, 1, 8));
         WeaponController wc = me.weaponController;
         host.Run("key 2\nkey 3\nscroll 1\nwait 0.05");
         Assert.Equal(0, wc.currentWeaponId);
@@ -154,7 +139,7 @@ public class CombatTests : IDisposable
     {
         PlayerController me = Enter();
         Put(me, new Vector3(0, 1, 0));
-        PlayerController bob = Remote(2, "Bob", new Vector3(0, 1, 10));
+        PlayerController bob = TestHost.Remote<PlayerController>(host, 2, "Bob", new Vector3(0, 1, 10));
         me.weaponController.AddAmmo("rocket_launcher", 2);
         host.Run("wait 0.05\nmouse left\nwait 0.4");
         Assert.InRange(bob.playerInfo.health, 1, 70);
@@ -191,7 +176,7 @@ public class CombatTests : IDisposable
     {
         PlayerController me = Enter();
         PlayerInfo info = me.playerInfo;
-        PlayerController bob = Remote(2, "Bob", new Vector3(0, 1, 10));
+        PlayerController bob = TestHost.Remote<PlayerController>(host, 2, "Bob", new Vector3(0, 1, 10));
         info.armor = 50;
         Shot(me, bob, 0, 80);
         Assert.Equal((0f, 70f), (info.armor, info.health));
@@ -360,7 +345,9 @@ public class CombatTests : IDisposable
     {
         PlayerController me = Enter();
         Put(me, new Vector3(10, 1, 0));
-        PlayerController near = Remote(2, "Bob", new Vector3(1, 1, 0)), far = Remote(3, "Cid", new Vector3(-2, 1, 0)), out_ = Remote(4, "Dan", new Vector3(0, 1, 3.5f));
+        PlayerController near = TestHost.Remote<PlayerController>(host, 2, "Bob", new Vector3(1, 1, 0));
+        PlayerController far = TestHost.Remote<PlayerController>(host, 3, "Cid", new Vector3(-2, 1, 0));
+        PlayerController out_ = TestHost.Remote<PlayerController>(host, 4, "Dan", new Vector3(0, 1, 3.5f));
         ExplodeBullet rocket = PhotonNetwork.Instantiate("Players/Rocket", Vector3.up, Quaternion.identity, 0).GetComponent<ExplodeBullet>();
         rocket.ownerWeapon = me.weaponController.possibleWeapons[1];
         rocket.direction = Vector3.right;
@@ -402,18 +389,6 @@ public class CombatTests : IDisposable
         Edelweiss.DecalSystem.DS_Decals ds = Find<Edelweiss.DecalSystem.DS_Decals>();
         Assert.Equal(20, ds.Projectors.Count);
         Assert.Equal(5f, ds.Projectors[0].Position.x);
-    }
-
-    [Fact]
-    public void ReleasedPoolItemGoesBehindTheLiveOnesAndComesBackFirst()
-    {
-        TestHost.Start(null);
-        FastPool pool = new FastPool(3, new GameObject("item"), new GameObject("pool").transform);
-        GameObject a = pool.Fetch(), b = pool.Fetch(), c = pool.Fetch();
-        pool.Release(a);
-        pool.Release(c);
-        Assert.Equal(new[] { c, a }, new[] { pool.Fetch(), pool.Fetch() });
-        Assert.DoesNotContain(pool.Fetch(), new[] { a, b, c });
     }
 
     [Fact]

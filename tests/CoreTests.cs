@@ -61,19 +61,15 @@ public class CoreTests
     public void PoolGrowsPastCapacityAndHandsOutReleasedItemsAgain()
     {
         TestHost.Start(null);
-        GameObject prefab = new GameObject("item");
         Transform parent = new GameObject("pool").transform;
-        FastPool pool = new FastPool(2, prefab, parent);
+        FastPool pool = new FastPool(2, new GameObject("item"), parent);
+        GameObject a = pool.Fetch(), b = pool.Fetch(), c = pool.Fetch();
+        Assert.Equal((parent, 3), (c.transform.parent, parent.childCount));
 
-        GameObject first = pool.Fetch();
-        pool.Fetch();
-        GameObject third = pool.Fetch();
-        Assert.Equal(parent, third.transform.parent);
-        Assert.Equal(3, parent.childCount);
-
-        pool.Release(first);
-        Assert.Same(first, pool.Fetch());
-        Assert.NotSame(third, first);
+        pool.Release(a);
+        pool.Release(c);
+        Assert.Equal(new[] { c, a }, new[] { pool.Fetch(), pool.Fetch() });
+        Assert.DoesNotContain(pool.Fetch(), new[] { a, b, c });
     }
 
     [Fact]

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using State = GameLogicManager.eState;
@@ -42,20 +41,6 @@ public class GameTests : IDisposable
     class HoldEvents : MonoBehaviour { void OnJoinedRoom() { PhotonNetwork.isMessageQueueRunning = false; } }
 
     static PlayerInfo Me { get { return GameFacade.localPlayer; } }
-
-    // A copy of my player that this client takes for the player of actor ACTOR (one the server never saw).
-    PlayerInfo Remote(int actor, string name)
-    {
-        IDictionary players = (IDictionary)typeof(PhotonNetwork).GetField("players", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        players[actor] = new PhotonPlayer(actor, name, false);
-        PhotonView mine = Me.photonView;
-        int id = mine.viewID;
-        mine.viewID = actor * 1000 + 1;
-        GameObject copy = (GameObject)UnityEngine.Object.Instantiate(mine.gameObject);
-        mine.viewID = id;
-        host.Wait(0.05f);
-        return copy.GetComponent<PlayerInfo>();
-    }
 
     static void Score(PlayerInfo p, int kills, int deaths) { p.killsInRound = kills; p.deathInRound = deaths; }
 
@@ -132,7 +117,7 @@ public class GameTests : IDisposable
     {
         Enter("map_dm2");
         GameLogicManager logic = GameFacade.gameLogicManager;
-        PlayerInfo bob = Remote(2, "Bob"), cid = Remote(3, "Cid");
+        PlayerInfo bob = TestHost.Remote<PlayerInfo>(host, 2, "Bob"), cid = TestHost.Remote<PlayerInfo>(host, 3, "Cid");
         Assert.Equal(0, logic.GetNextTeamId());
         Me.teamId = 0;
         Assert.Equal(1, logic.GetNextTeamId());
@@ -154,7 +139,7 @@ public class GameTests : IDisposable
         Assert.Contains("[texture crosshair]", screen);
 
         PlayerController me = Me.playerController;
-        PlayerInfo bob = Remote(2, "Bob");
+        PlayerInfo bob = TestHost.Remote<PlayerInfo>(host, 2, "Bob");
         me.photonView.RPC("RPC_UserShot", PhotonTargets.All, bob.photonView.viewID, 0, "s1", 60);
         Assert.Contains("HealthLabel: 40", Screen());
         bob.photonView.RPC("RPC_UserShot", PhotonTargets.All, me.photonView.viewID, 0, "s2", 100);
@@ -220,7 +205,7 @@ public class GameTests : IDisposable
     {
         Enter("map_dm3");
         GameLogicManager logic = GameFacade.gameLogicManager;
-        PlayerInfo bob = Remote(2, "Bob"), cid = Remote(3, "Cid");
+        PlayerInfo bob = TestHost.Remote<PlayerInfo>(host, 2, "Bob"), cid = TestHost.Remote<PlayerInfo>(host, 3, "Cid");
         Score(Me, 2, 1);
         Score(bob, 2, 0);
         Score(cid, 1, 0);
@@ -241,7 +226,7 @@ public class GameTests : IDisposable
     public void ScoreboardRowsSortByKillsAndTeamTablesSumTheirKills()
     {
         Enter("map_dm4", mode: 1);
-        PlayerInfo bob = Remote(2, "Bob"), cid = Remote(3, "Cid");
+        PlayerInfo bob = TestHost.Remote<PlayerInfo>(host, 2, "Bob"), cid = TestHost.Remote<PlayerInfo>(host, 3, "Cid");
         bob.teamId = 0;
         cid.teamId = 1;
         Score(Me, 1, 0);

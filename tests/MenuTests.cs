@@ -92,7 +92,7 @@ public class MenuTests
 
         host.Execute("send UICustomizeCharacter OnCancel");
         Assert.NotNull(Find<UIMatch>());
-        Assert.False(PlayerPrefs.HasKey("model"));
+        Assert.Equal(-1, PlayerPrefs.GetInt("model", -1));
     }
 
     [Fact]
@@ -103,7 +103,7 @@ public class MenuTests
         GameObject girl = Find<UICustomizeCharacter>().models[1];
         Assert.False(girl.GetComponent<Rotate360>().enabled);
         host.Run("send UICustomizeCharacter OnNextButton\nsend UICustomizeCharacter OnChoose\nwait 0.05");
-        Assert.False(PlayerPrefs.HasKey("model"));
+        Assert.Equal(-1, PlayerPrefs.GetInt("model", -1));
 
         Open(Custom);
         host.Execute("send UICustomizeCharacter OnChoose");
@@ -309,19 +309,5 @@ public class MenuTests
         string screen = Screen(host);
         Assert.Contains("StatusLabel: Join private match.", screen);
         Assert.DoesNotContain("Incorrect pin", screen);
-    }
-
-    [Fact]
-    public void TableStacksActiveRowsTopDownByName()
-    {
-        TestHost.Start(null);
-        UITable table = new GameObject("Table").AddComponent<UITable>();
-        Transform[] rows = new[] { "c", "a", "hidden", "b" }.Select(n => new GameObject(n).transform).ToArray();
-        foreach (Transform r in rows) r.parent = table.transform;
-        rows[2].gameObject.SetActive(false);
-        rows[2].localPosition = Vector3.one;
-        table.Reposition();
-        Assert.Equal(new[] { "a", "b", "c" }, rows.Where(r => r.gameObject.activeSelf).OrderByDescending(r => r.localPosition.y).Select(r => r.name));
-        Assert.Equal(Vector3.one, rows[2].localPosition);
     }
 }

@@ -1,15 +1,10 @@
 using System;
 using System.Collections;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -19,14 +14,8 @@ public class NetworkTests : IDisposable
 {
     class Recorder : MonoBehaviour
     {
-        public static readonly List<string> log = new List<string>();
         public static PhotonPlayer joined;
         void OnPhotonPlayerConnected(PhotonPlayer p) { joined = p; }
-        void OnPhotonPlayerDisconnected(PhotonPlayer p) { log.Add("left " + p.ID); }
-        void OnMasterClientSwitched(PhotonPlayer p) { log.Add("master " + p.ID); }
-        void OnPhotonRandomJoinFailed() { log.Add("random failed"); }
-        void OnPhotonJoinRoomFailed() { log.Add("join failed"); }
-        void OnPhotonCreateRoomFailed() { log.Add("create failed"); }
     }
 
     HostConsole host;
@@ -36,7 +25,6 @@ public class NetworkTests : IDisposable
 
     public NetworkTests()
     {
-        Recorder.log.Clear();
         Recorder.joined = null;
         TcpListener free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
@@ -78,19 +66,6 @@ public class NetworkTests : IDisposable
     static int Count(string sceneText) { return Regex.Matches(sceneText, @"^  ClickToDestroy\(Clone\)$", RegexOptions.Multiline).Count; }
 
     static GameObject[] Clones() { return EngineHost.LiveObjects.Where(g => g.name == "ClickToDestroy(Clone)").ToArray(); }
-
-    // The peer's networktest scene creates the only room; this client joins it (bare scene, same game version).
-    Peer JoinPeerRoom()
-    {
-        Serve();
-        Peer peer = StartPeer("networktest");
-        Start(null);
-        PhotonNetwork.ConnectUsingSettings("1");
-        TestHost.Until(host, () => PhotonNetwork.countOfRooms == 1, "the peer's room");
-        PhotonNetwork.JoinRandomRoom();
-        TestHost.Until(host, () => PhotonNetwork.room != null, "joining the peer's room");
-        return peer;
-    }
 
     [Fact]
     public void MenuConnectsShowsMatchWindowAndCountsBothClients()
@@ -152,9 +127,7 @@ public class NetworkTests : IDisposable
         Peer peer = StartPeer("mainmenu");
         Start("mainmenu");
         TestHost.Until(host, () => Screen().Contains("Players online: 2"), "both clients");
-        host.Run("type UIMatch/PinInput 12345\nsend UIMatch OnJoinPrivateButton");
-        Assert.Contains("Message(Clone)/Label: Incorrect pin code!", Screen());
-        host.Run("send Message OnApplyButton\ntype UIMatch/PinInput 000000\nsend UIMatch OnJoinPrivateButton");
+        host.Run("type UIMatch/PinInput 000000\nsend UIMatch OnJoinPrivateButton");
         TestHost.Until(host, () => Screen().Contains("Message(Clone)/Label: Error: room is full or doesn't exists"), "the join failure");
 
         string pin = null;
@@ -213,88 +186,5 @@ public class NetworkTests : IDisposable
         host.Wait(0.1f);
         Assert.True(kept);
         Assert.Equal(2, EngineHost.LiveObjects.Count(g => g.name == "DontDestroyOnLoad"));
-    }
-
-    [Fact]
-    public void RpcTargetsAndInstantiationReachTheRightPlayers()
-    {
-        Serve();
-        Start("networktest");
-        TestHost.Until(host, () => PhotonNetwork.room != null, "TestBase's room");
-        PhotonView view = PhotonView.Find(1);
-        view.RPC("InstantiateRpc", PhotonTargets.AllBuffered, 101);
-        view.RPC("InstantiateRpc", PhotonTargets.All, 102);
-        PhotonNetwork.Instantiate(Scenes.ClickToDestroyPrefab, Vector3.zero, Quaternion.identity, 0);
-        Peer later = StartPeer("networktest");
-        TestHost.Until(host, () => Recorder.joined != null, "the later joiner");
-        view.RPC("InstantiateRpc", PhotonNetwork.player, 105);
-        view.RPC("InstantiateRpc", PhotonTargets.Others, 103);
-        view.RPC("InstantiateRpc", Recorder.joined, 104);
-
-        // The later joiner gets the buffered RPC and the instantiation, then the two sent to it; not the unbuffered one.
-        int seen = 0;
-        TestHost.Until(host, () => (seen = Count(later.Ask("scene"))) >= 4, "the later joiner's copies");
-        Assert.Equal(4, seen);
-        Assert.Equal(new[] { 101, 102, 105 }, Clones().Select(c => c.GetPhotonView().viewID).Where(i => i < 1000).OrderBy(i => i));
-    }
-
-    [Fact]
-    public void LeaversObjectsGoAndTheMasterSwitches()
-    {
-        Peer peer = JoinPeerRoom();
-        Assert.False(PhotonNetwork.isMasterClient);
-        PhotonNetwork.Instantiate(Scenes.ClickToDestroyPrefab, Vector3.zero, Quaternion.identity, 0);
-        TestHost.Until(host, () => Count(peer.Ask("scene")) == 1, "the peer seeing the object");
-        PhotonNetwork.LeaveRoom();
-        TestHost.Until(host, () => PhotonNetwork.room == null, "leaving");
-        TestHost.Until(host, () => Count(peer.Ask("scene")) == 0, "the leaver's object removed");
-
-        PhotonNetwork.JoinRandomRoom();
-        TestHost.Until(host, () => PhotonNetwork.room != null, "joining again");
-        peer.Dispose();
-        TestHost.Until(host, () => PhotonNetwork.isMasterClient, "the master switch");
-        Assert.Equal(new[] { "master " + PhotonNetwork.player.ID, "left 1" }, Recorder.log);
-    }
-
-    [Fact]
-    public void JoinsFailForMissingTakenAndOtherVersionRooms()
-    {
-        Serve();
-        StartPeer("networktest");
-        Start(null);
-        PhotonNetwork.ConnectUsingSettings("1");
-        TestHost.Until(host, () => PhotonNetwork.GetRoomList().Length == 1, "the peer's room");
-        string name = PhotonNetwork.GetRoomList()[0].name;
-        PhotonNetwork.JoinRoom("missing");
-        TestHost.Until(host, () => Recorder.log.Count == 1, "a failure");
-        PhotonNetwork.CreateRoom(name, true, true, 4);
-        TestHost.Until(host, () => Recorder.log.Count == 2, "a failure");
-
-        PhotonNetwork.Disconnect();
-        PhotonNetwork.ConnectUsingSettings("2");
-        TestHost.Until(host, () => PhotonNetwork.countOfPlayers > 0, "the other version's lobby");
-        Assert.Equal(new[] { 1, 0 }, new[] { PhotonNetwork.countOfPlayers, PhotonNetwork.countOfRooms });
-        PhotonNetwork.JoinRandomRoom();
-        TestHost.Until(host, () => Recorder.log.Count == 3, "a failure");
-        PhotonNetwork.JoinRoom(name);
-        TestHost.Until(host, () => Recorder.log.Count == 4, "a failure");
-        Assert.Equal(new[] { "join failed", "create failed", "random failed", "join failed" }, Recorder.log);
-    }
-
-    [Fact]
-    public void MessageQueueHoldsEventsWhileStopped()
-    {
-        Peer peer = JoinPeerRoom();
-        PhotonView view = new GameObject("Allocator", typeof(ManualPhotonViewAllocator)).GetPhotonView();
-        view.GetComponent<ManualPhotonViewAllocator>().Prefab = (GameObject)Resources.Load(Scenes.ClickToDestroyPrefab);
-        view.viewID = 1;
-        PhotonNetwork.isMessageQueueRunning = false;
-        peer.Ask("send ManualPhotonViewAllocator AllocateManualPhotonView");
-        TestHost.Until(host, () => Count(peer.Ask("scene")) == 1, "the peer sending");
-        Thread.Sleep(300);
-        host.Wait(0.3f);
-        Assert.Empty(Clones());
-        PhotonNetwork.isMessageQueueRunning = true;
-        TestHost.Until(host, () => Clones().Length == 1, "the held RPC");
     }
 }

@@ -1,8 +1,10 @@
 // Starts the engine stand-in fresh for a test, with the host's scenes and prefabs, in simulated time.
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
@@ -56,6 +58,20 @@ static class TestHost
             host.Frame();
             Thread.Sleep(5);
         }
+    }
+
+    // A copy of my player that this client takes for the player of actor ACTOR (one the server never saw).
+    public static T Remote<T>(HostConsole host, int actor, string name, Vector3? at = null) where T : Component
+    {
+        IDictionary players = (IDictionary)typeof(PhotonNetwork).GetField("players", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        players[actor] = new PhotonPlayer(actor, name, false);
+        PhotonView mine = GameFacade.localPlayer.photonView;
+        int id = mine.viewID;
+        mine.viewID = actor * 1000 + 1;
+        GameObject copy = (GameObject)UnityEngine.Object.Instantiate(mine.gameObject, at ?? mine.transform.position, Quaternion.identity);
+        mine.viewID = id;
+        host.Wait(0.05f);
+        return copy.GetComponent<T>();
     }
 
     // What the program prints while act runs.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
     public class AudioClip : Object
     {
         public float length { get; private set; }
@@ -37,74 +35,41 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public float length { get; private set; }
-        public WrapMode wrapMode;
-        public AnimationClip() { }
-        public AnimationClip(string name, float length) { this.name = name; this.length = length; }
+        public AnimationClip(string name) { this.name = name; }
     }
 
     public class AnimationState
     {
-        public string name;
-        public AnimationClip clip;
         public float speed = 1f;
-        public WrapMode wrapMode;
-        internal bool playing;
-        internal float startTime;
-        public float length { get { return clip.length; } }
-        public bool enabled { get { return playing; } }
-        internal bool Running(WrapMode animWrap)
-        {
-            if (!playing) return false;
-            WrapMode w = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode != WrapMode.Default ? clip.wrapMode : animWrap;
-            return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever
-                || (Time.time - startTime) * Mathf.Abs(speed) < clip.length;
-        }
     }
 
-    // Plays no pose: keeps which clip plays, from when, at what speed.
+    // Plays no pose: keeps a state, with its speed, for each clip.
     public class Animation : Behaviour
     {
-        public AnimationClip clip;
         public AnimationClip[] clips = new AnimationClip[0];
-        public WrapMode wrapMode;
         Dictionary<string, AnimationState> states;
 
-        Dictionary<string, AnimationState> States
+        public AnimationState this[string name]
         {
             get
             {
                 if (states == null)
                 {
                     states = new Dictionary<string, AnimationState>();
-                    if (clip != null) Add(clip, clip.name);
-                    foreach (AnimationClip c in clips) if (c != null) Add(c, c.name);
+                    foreach (AnimationClip c in clips) states[c.name] = new AnimationState();
                 }
-                return states;
+                AnimationState s;
+                return states.TryGetValue(name, out s) ? s : null;
             }
         }
-        void Add(AnimationClip c, string n) { states[n] = new AnimationState { name = n, clip = c }; }
 
-        public AnimationState this[string name] { get { AnimationState s; return States.TryGetValue(name, out s) ? s : null; } }
-
-        public bool Play(string name)
-        {
-            AnimationState s = this[name];
-            if (s == null) return false;
-            foreach (AnimationState o in States.Values) if (o != s) o.playing = false;
-            if (!s.Running(wrapMode)) s.startTime = Time.time;
-            s.playing = true;
-            return true;
-        }
-        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.Running(wrapMode); }
+        public bool Play(string name) { return this[name] != null; }
     }
 
     // Counts particles by time: each lives startLifetime seconds; emission adds emissionRate a second while playing.
     public class ParticleSystem : Component
     {
         public float emissionRate = 10f, startLifetime = 1f;
-        public int maxParticles = 1000;
-        public bool playOnAwake = true;
         [SerializeField] bool m_EnableEmission = true;
         readonly List<float> deaths = new List<float>();
         bool started, playing;
@@ -113,7 +78,7 @@ namespace UnityEngine
         void Advance()
         {
             float now = Time.time;
-            if (!started) { started = true; playing = playOnAwake; last = now; }
+            if (!started) { started = true; playing = true; last = now; }
             if (playing && m_EnableEmission && emissionRate > 0f && now > last)
             {
                 if (now - last > startLifetime) { last = now - startLifetime; owed = 0f; }
@@ -121,7 +86,7 @@ namespace UnityEngine
                 for (float t = last; owed >= 1f; owed -= 1f)
                 {
                     t += 1f / emissionRate;
-                    if (deaths.Count < maxParticles) deaths.Add(t + startLifetime);
+                    deaths.Add(t + startLifetime);
                 }
             }
             last = now;
@@ -136,7 +101,7 @@ namespace UnityEngine
         public void Emit(int count)
         {
             Advance();
-            for (int i = 0; i < count && deaths.Count < maxParticles; i++) deaths.Add(Time.time + startLifetime);
+            for (int i = 0; i < count; i++) deaths.Add(Time.time + startLifetime);
         }
     }
 }

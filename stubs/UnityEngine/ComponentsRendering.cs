@@ -37,27 +37,16 @@ namespace UnityEngine
         }
     }
 
-    public class Shader : Object
-    {
-        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-        public static Shader Find(string name)
-        {
-            Shader s;
-            if (!found.TryGetValue(name, out s)) found[name] = s = new Shader { name = name };
-            return s;
-        }
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
-        public Shader shader;
         internal Renderer owner;
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; colors["_Color"] = Color.white; }
+        public Material(Shader shader) { colors["_Color"] = Color.white; }
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
         }

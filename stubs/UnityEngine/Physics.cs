@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
     [System.Flags]
     public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
 
@@ -49,7 +47,6 @@ namespace UnityEngine
             for (int i = 0; i < 32; i++) if (names[i] == name) return i;
             return -1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
     }
 
     public static class Physics
@@ -274,21 +271,6 @@ namespace UnityEngine
         internal override Bounds Local() { return new Bounds(center, size); }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public override Bounds bounds { get { return Upright(center, Vector3.one * radius); } }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f, height = 2f;
-        public int direction = 1;
-        public override Bounds bounds { get { return Upright(center, new Vector3(radius, Mathf.Max(radius, height * 0.5f), radius)); } }
-    }
-
     // The box is the mesh's bounds (Mesh.bounds, set by whoever builds the mesh).
     public class MeshCollider : Collider
     {
@@ -302,7 +284,6 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f, height = 2f, slopeLimit = 45f;
         public CollisionFlags collisionFlags;
-        public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
         public override Bounds bounds { get { return Upright(center, new Vector3(radius, Mathf.Max(radius, height * 0.5f), radius)); } }
 
         public CollisionFlags Move(Vector3 motion)
@@ -324,27 +305,18 @@ namespace UnityEngine
         public Vector3 velocity, angularVelocity;
         public float mass = 1f;
         public bool isKinematic, useGravity = true, detectCollisions = true;
-        internal Vector3 pendingForce, pendingImpulse;
+        internal Vector3 pendingForce;
 
         // Held until the physics step applies them.
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            switch (mode)
-            {
-                case ForceMode.Force: pendingForce += force; break;
-                case ForceMode.Acceleration: pendingForce += force * mass; break;
-                case ForceMode.Impulse: pendingImpulse += force; break;
-                case ForceMode.VelocityChange: pendingImpulse += force * mass; break;
-            }
-        }
+        public void AddForce(Vector3 force) { pendingForce += force; }
 
         // Gravity and forces change the velocity; a solid collider of its own stops it against solid boxes.
         internal void Integrate(float dt)
         {
-            if (isKinematic) { pendingForce = pendingImpulse = Vector3.zero; return; }
-            velocity += (pendingForce * dt + pendingImpulse) / mass;
+            if (isKinematic) { pendingForce = Vector3.zero; return; }
+            velocity += pendingForce * dt / mass;
             if (useGravity) velocity += new Vector3(0, -9.81f, 0) * dt;
-            pendingForce = pendingImpulse = Vector3.zero;
+            pendingForce = Vector3.zero;
             Vector3 step = velocity * dt;
             Collider own = detectCollisions ? System.Array.Find(GetComponents<Collider>(), k => k.live && !k.isTrigger) : null;
             if (own == null) { transform.position += step; return; }
@@ -364,9 +336,5 @@ namespace UnityEngine
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
     }
 
-    public class Collision
-    {
-        public Collider collider;
-        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-    }
+    public class Collision { }
 }

@@ -42,7 +42,6 @@ namespace UnityEngine
         {
             return Values.TryGetValue(key, out object v) ? v is float f ? f : v is int i ? i : defaultValue : defaultValue;
         }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
         public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
         public static void SetInt(string key, int value) { Set(key, value); }
