@@ -72,13 +72,13 @@ namespace UnityEngine
         public float emissionRate = 10f, startLifetime = 1f;
         [SerializeField] bool m_EnableEmission = true;
         readonly List<float> deaths = new List<float>();
-        bool started, playing;
+        bool started, playing = true;
         float last, owed;
 
         void Advance()
         {
             float now = Time.time;
-            if (!started) { started = true; playing = true; last = now; }
+            if (!started) { started = true; last = now; }
             if (playing && m_EnableEmission && emissionRate > 0f && now > last)
             {
                 if (now - last > startLifetime) { last = now - startLifetime; owed = 0f; }
