@@ -16,6 +16,7 @@ public class AudioManager : MonoBehaviour
 			Destroy(gameObject);
 			return;
 		}
+		instance = this;
 	}
 
 	void OnEnable()
@@ -53,6 +54,7 @@ public class AudioManager : MonoBehaviour
 			foreach(AudioClip ac in clips)
 				if (ac.name == clipName)
 				{
+					StopAllCoroutines();
 					StartCoroutine(_StartPlay(ac));
 					// Set before the fade finishes, so asking again for the same clip during the
 					// fade is ignored.

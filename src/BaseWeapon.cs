@@ -351,8 +351,10 @@ public class BaseWeapon : MonoBehaviour, IEventListener
 	{
 		if (!string.IsNullOrEmpty(soundName) && chainShoots == true) {
 			soundObject = GameFacade.soundPlayer.GetSoundObject(soundName);
-		    soundObject.SetTransform(transform);
-			soundObject.StartLoop();
+			if (soundObject != null) {
+				soundObject.SetTransform(transform);
+				soundObject.StartLoop();
+			}
 		}
 
 		gunTrigger = true;

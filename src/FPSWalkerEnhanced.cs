@@ -299,7 +299,7 @@ public class FPSWalkerEnhanced : MonoBehaviour
 		RaycastHit sideHit;
 		sideHit=new RaycastHit();
 		// Result is used below to decide whether a blocked player is against the Map layer.
-		Physics.SphereCast(transform.position+Vector3.up*1,0.51f,Vector3.right,out sideHit);
+		Physics.SphereCast(transform.position+Vector3.up*1,0.51f,new Vector3(moveDirection.x,0,moveDirection.z),out sideHit);
 		
 		// Position before moving, compared after Move to detect being stuck.
 		Vector3 pos = transform.position;
@@ -347,8 +347,8 @@ public class FPSWalkerEnhanced : MonoBehaviour
 
 	void Update()
 	{
-		// If toggleRun is enabled, switch between walking and running speed while grounded
-		if(toggleRun && grounded)
+		// If toggleRun is enabled, the Run button switches between walking and running speed while grounded
+		if(toggleRun && grounded && Input.GetButtonDown("Run"))
 			 speed = (speed == walkSpeed ? runSpeed : walkSpeed);
 	}
 

@@ -265,6 +265,7 @@ class GameGUI : MonoBehaviour, IEventListener
                     Destroy(roundResults);
                     roundResults = null;
                     mRestartOnClick = false;
+                    mDeathTimeout = 0;
                     deathLabel.gameObject.SetActive(false);
                     stateLabel.gameObject.SetActive(true);
                     countdown = "Round started";

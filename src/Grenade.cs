@@ -48,7 +48,7 @@ public class Grenade : BaseBullet {
 			if (collider.transform.gameObject.tag == "Player")
 			{
 				float d = (transform.position - collider.transform.position).magnitude;
-				Vector3 direction = (transform.position - collider.transform.position).normalized;
+				Vector3 direction = (collider.transform.position - transform.position).normalized;
 				float k = Mathf.Clamp(1 - d / damageRadius, 0, 1);
 				if (k > 0)
 				{

@@ -70,7 +70,7 @@ public class MagicGameManager : Photon.MonoBehaviour
     public void OnLeftRoom()
     {
         Debug.Log("OnLeftRoom (local)");
-        Application.LoadLevel(Application.loadedLevelName);
+        Application.LoadLevel("mainmenu");
     }
 
     public void OnMasterClientSwitched(PhotonPlayer player)

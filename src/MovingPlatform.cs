@@ -50,6 +50,7 @@ class MovingPlatform : Photon.MonoBehaviour
 
     public void FixedUpdate()
     {
+        mCharacters.RemoveAll(c => c == null);
         if (photonView.isMine)
         {
             if (mTimeout > 0)

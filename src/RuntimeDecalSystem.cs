@@ -86,9 +86,9 @@ public class RuntimeDecalSystem : MonoBehaviour {
                 m_DecalProjectors.Add(projector);
                 m_DecalsMesh.AddProjector(projector);
 
-                Matrix4x4 worldToLocal = collider.renderer.transform.worldToLocalMatrix;
+                Matrix4x4 worldToLocal = collider.transform.worldToLocalMatrix;
 
-                Matrix4x4 localToWorld = collider.renderer.transform.localToWorldMatrix;
+                Matrix4x4 localToWorld = collider.transform.localToWorldMatrix;
 
                 m_DecalsMesh.Add(decalMesh, worldToLocal, localToWorld);
 

@@ -20,6 +20,6 @@ class Spaceship:MonoBehaviour{
             moveVelocity = (transform.right * hor + transform.forward * vert) * Time.deltaTime * accel;
         }
 
-        transform.position += transform.right * hor + transform.forward * vert;
+        transform.position += (transform.right * hor + transform.forward * vert) * Time.deltaTime * accel;
 	}
 }

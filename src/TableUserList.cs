@@ -57,7 +57,7 @@ class TableUserList : MonoBehaviour {
 				bool hasRec=false;
 				for(int u=0; u<playerList.Length; u++)
 				{
-					if(playerList[u].GetPhotonView()!=null && playerList[u].GetPhotonView().viewID==userList[i].viewID)
+					if(playerList[u].GetPhotonView()!=null && playerList[u].GetPhotonView().viewID==userList[i].viewID && playerList[u].GetComponent<PlayerInfo>().playerInfo.teamId==teamId)
 					{
 						hasRec=true;
 					}

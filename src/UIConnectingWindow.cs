@@ -71,7 +71,8 @@ class UIConnectingWindow : UIWindow
             stateLabel.text = "Connecting..";
             if(!PhotonNetwork.connected && PhotonNetwork.room == null)
             {
-                Connect();
+                if (!Connect())
+                    reconnectButton.gameObject.SetActive(true);
             }
             else
             {

@@ -58,6 +58,8 @@ class UIMatchMakingWindow : UIWindow {
 			roomProperty.Add("gamemode", GameLogicManager.eGameMode.deathmatch);
 
 			PhotonNetwork.CreateRoom(roomName, isVisible, true, 6, roomProperty, null);						
+		} else {
+			GameFacade.windowManager.ShowCurrentWindow();
 		}
 	}
 
@@ -85,6 +87,7 @@ class UIMatchMakingWindow : UIWindow {
 		while (PhotonNetwork.room == null) {
 			yield return null;
 		}
+		if (!PhotonNetwork.isMessageQueueRunning) yield break; // the other callback's load has begun
 		PhotonNetwork.isMessageQueueRunning = false;
 		GameFacade.LoadScene("gametest");
 	}

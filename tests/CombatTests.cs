@@ -56,6 +56,12 @@ public class CombatTests : IDisposable
         host.Run("hold W 0.5\nhold D 0.5");
         Assert.Equal(new Vector3(5.5f, 1, 5.5f), me.transform.position, new Near(0.7f));
         Assert.True(walker.IsGrounded());
+        walker.toggleRun = true;
+        host.Run("hold W 0.5");
+        Assert.Equal(11, me.transform.position.z, new Near(0.7f));
+        host.Run("key LeftShift\nhold W 0.5");
+        Assert.Equal(14, me.transform.position.z, new Near(0.7f));
+        walker.toggleRun = false;
         host.Run("key Space\nwait 0.15");
         Assert.True(!walker.IsGrounded() && me.transform.position.y > 1.5f);
 
@@ -327,12 +333,13 @@ public class CombatTests : IDisposable
     {
         host = TestHost.Start("networktest");
         host.Run("hold W 0.2");
-        Assert.True(Find<Spaceship>().transform.position.z > 1);
+        Assert.Equal(2, Find<Spaceship>().transform.position.z, new Near(0.4f));
         Assert.Contains("[texture crosshair]\n", EngineHost.GuiText);
         Assert.Contains("Leading player:", EngineHost.GuiText);
 
         host = TestHost.Start("mainmenu");
         host.Run("send AudioManager StartPlay menu_music\nwait 1");
+        Assert.Same(Find<AudioManager>(), AudioManager.GetInstance());
         AudioSource music = Find<AudioManager>().audio;
         Assert.Equal("menu_music", music.clip.name);
         Assert.InRange(music.volume, 0.3f, 0.7f);
@@ -355,6 +362,10 @@ public class CombatTests : IDisposable
         Assert.Equal((34f, 67f, 100f), (near.playerInfo.health, far.playerInfo.health, out_.playerInfo.health));
         Assert.Equal(new Vector3(13.3f, 0, 0), near.fpsWalker.externalVelocity, new Near(0.1f));
         Assert.Equal(100, me.playerInfo.health);
+        Grenade grenade = PhotonNetwork.Instantiate("Players/Grenade", Vector3.up, Quaternion.identity, 0).GetComponent<Grenade>();
+        grenade.ownerWeapon = me.weaponController.grenadeLauncher;
+        grenade.CalculateDamage();
+        Assert.Equal(new Vector3(15.55f, 0, 0), near.fpsWalker.externalVelocity, new Near(0.1f));
     }
 
     [Fact]
@@ -376,6 +387,10 @@ public class CombatTests : IDisposable
         Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(RailLine)));
         host.Wait(1.5f);
         Assert.Equal((true, -1), (rail.IsReadyForShoot(), rail.ammoCount));
+        rail.chainShoots = true;
+        for (SoundObject voice; (voice = GameFacade.soundPlayer.GetSoundObject("death")) != null; ) voice.StartLoop();
+        host.Run("mouse left\nwait 0.05");
+        Assert.False(rail.IsReadyForShoot());
     }
 
     [Fact]
@@ -386,9 +401,12 @@ public class CombatTests : IDisposable
         MeshCollider floor = Find<MeshCollider>();
         for (int i = 0; i < 25; i++) decals.AddDecal(floor, new Vector3(i, 0, 0), Vector3.down, Vector3.forward);
         decals.AddDecal(Find<GateTrigger>().collider, Vector3.zero, Vector3.down, Vector3.forward);
+        GameObject blocker = new GameObject("Blocker", typeof(MeshCollider)) { layer = floor.gameObject.layer };
+        blocker.GetComponent<MeshCollider>().sharedMesh = floor.sharedMesh;
+        decals.AddDecal(blocker.collider, new Vector3(25, 0, 0), Vector3.down, Vector3.forward);
         Edelweiss.DecalSystem.DS_Decals ds = Find<Edelweiss.DecalSystem.DS_Decals>();
         Assert.Equal(20, ds.Projectors.Count);
-        Assert.Equal(5f, ds.Projectors[0].Position.x);
+        Assert.Equal(6f, ds.Projectors[0].Position.x);
     }
 
     [Fact]

@@ -156,6 +156,10 @@ public class GameTests : IDisposable
         Assert.True(Me.isAlive);
         Assert.Equal(100, Me.health);
         Assert.True(AtSpawnPoint(me.transform.position));
+        me.photonView.RPC("RPC_UserShot", PhotonTargets.All, bob.photonView.viewID, 0, "s4", 100);
+        GameFacade.gameLogicManager.SwitchState((int)State.round, PhotonNetwork.time);
+        host.Wait(3.5f);
+        Assert.False(GameGUI.instance.mRestartOnClick);
     }
 
     // The round state as a late joiner gets it from the master, then the timer text.
@@ -244,6 +248,9 @@ public class GameTests : IDisposable
         host.Wait(0.1f);
         Assert.Equal(new[] { "Ann" }, Rows(blue));
         Assert.Equal("1", blueScore.text);
+        cid.teamId = 0;
+        host.Wait(0.1f);
+        Assert.Empty(Rows(window.Find("RedTable")));
     }
 
     [Fact]

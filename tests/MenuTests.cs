@@ -257,6 +257,8 @@ public class MenuTests
         host.Run("send InputPrompt OnCancelButton\nsend UIMatchMaking OnCreatePrivateButton");
         Assert.Matches("PrivateRoom\\(Clone\\)/Label: Room code: \\d{4}", Screen(host));
         Assert.False(GameFacade.windowManager.IsWindowShowed());
+        host.Execute("send PrivateRoom OnCancelButton");
+        Assert.True(GameFacade.windowManager.IsWindowShowed());
     }
 
     [Fact]

@@ -16,11 +16,18 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        public static bool GetButton(string name)
+        static KeyCode Button(string name)
         {
-            if (name != "Jump") throw new System.ArgumentException("Input Button " + name + " is not setup.");
-            return GetKey(KeyCode.Space);
+            switch (name)
+            {
+                case "Jump": return KeyCode.Space;
+                case "Run": return KeyCode.LeftShift;
+                default: throw new System.ArgumentException("Input Button " + name + " is not setup.");
+            }
         }
+
+        public static bool GetButton(string name) { return GetKey(Button(name)); }
+        public static bool GetButtonDown(string name) { return GetKeyDown(Button(name)); }
 
         static float Pair(KeyCode plus, KeyCode plus2, KeyCode minus, KeyCode minus2)
         {

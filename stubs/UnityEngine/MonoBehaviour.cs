@@ -23,6 +23,8 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
         }
 
+        public void StopAllCoroutines() { Coroutine.StopAll(this); }
+
         public static void print(object message) { Debug.Log(message); }
     }
 }
