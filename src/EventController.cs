@@ -43,7 +43,7 @@ public class EventController {
         if (!mSubscribeHash.ContainsKey(e.mType)) {
             mSubscribeHash.Add(e.mType, new System.Collections.Generic.List<IEventListener>());
         }
-        System.Collections.Generic.List<IEventListener> list = mSubscribeHash[e.mType] as System.Collections.Generic.List<IEventListener>;
+        System.Collections.Generic.List<IEventListener> list = new System.Collections.Generic.List<IEventListener>(mSubscribeHash[e.mType] as System.Collections.Generic.List<IEventListener>);
         for (int i = 0; i < list.Count; i++) {
             bool flag = true;
             bool isMono = list[i] is MonoBehaviour;

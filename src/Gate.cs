@@ -111,8 +111,8 @@ class Gate : Photon.MonoBehaviour
         {
             if(state == eState.state_closed || state == eState.state_closing)
             {
+                mTime = state == eState.state_closing ? time - mTime : 0;
                 state = eState.state_opening;
-                mTime = 0;
             }
         }
     }

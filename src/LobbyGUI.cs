@@ -165,6 +165,7 @@ public class LobbyGUI : MonoBehaviour
         {
             yield return 0;
         }
+        if (!PhotonNetwork.isMessageQueueRunning) yield break; // the other callback's load has begun
 
         Debug.Log("Level loading: gametest");
 

@@ -152,6 +152,7 @@ internal class MenuController : MonoBehaviour {
         while (PhotonNetwork.room == null) {
             yield return 0;
         }
+        if (!PhotonNetwork.isMessageQueueRunning) yield break; // the other callback's load has begun
         Debug.Log("Level loading: gametest");
         PhotonNetwork.isMessageQueueRunning = false;
         Application.LoadLevel("gametest");

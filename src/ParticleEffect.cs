@@ -71,7 +71,7 @@ public class ParticleEffect : MonoBehaviour {
 
     public static void CreateEffect(eParticleEffectType fxType, Vector3 pos, Vector3 direction) {
         GameObject fx = GameFacade.poolManager.pools[fxType.ToString()].Fetch();
-        fx.transform.LookAt(direction);
+        fx.transform.rotation = Quaternion.LookRotation(direction);
         fx.transform.position = pos;
         fx.GetComponent<ParticleEffect>().ShowEffect();
         fx.GetComponent<ParticleEffect>().HideAfter(0.1f);

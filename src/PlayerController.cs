@@ -94,7 +94,7 @@ public class PlayerController : PlayerBehaviour {
         Vector2 tpos = new Vector2(targetPosition.x, targetPosition.z);
         Vector2 mypos = new Vector2(cachedTransform.position.x, cachedTransform.position.z);
         Vector2 dir = tpos - mypos;
-        return (int)(Angle(cameraForward, dir) + playerCamera.transform.eulerAngles.y);
+        return (int)(Angle(mypos, tpos) + playerCamera.transform.eulerAngles.y);
     }
 
     [RPC] public void RPC_Respawn(Vector3 point) {

@@ -25,6 +25,11 @@ public class RailLine : MonoBehaviour
         originalColor = myMaterial.GetColor("_Color");
     }
 
+    public void OnDestroy()
+    {
+        Destroy(mMaterial);
+    }
+
     public void SetPoints(Vector3 from, Vector3 to)
     {
         LineRenderer lr = GetComponent<LineRenderer>();

@@ -108,6 +108,7 @@ class UIMatch : UIWindow {
         while (PhotonNetwork.room == null) {
             yield return null;
         }
+        if (!PhotonNetwork.isMessageQueueRunning) yield break; // the other callback's load has begun
         PhotonNetwork.isMessageQueueRunning = false;
         GameFacade.LoadScene((string)PhotonNetwork.room.customProperties["map"]);
     }
