@@ -90,10 +90,8 @@ public class PlayerController : PlayerBehaviour {
     }
 
     public int GetDamageAngle(Vector3 targetPosition) {
-        Vector2 cameraForward = new Vector2(playerCamera.transform.forward.x, playerCamera.transform.forward.z);
         Vector2 tpos = new Vector2(targetPosition.x, targetPosition.z);
         Vector2 mypos = new Vector2(cachedTransform.position.x, cachedTransform.position.z);
-        Vector2 dir = tpos - mypos;
         return (int)(Angle(mypos, tpos) + playerCamera.transform.eulerAngles.y);
     }
 
