@@ -64,9 +64,9 @@ class GameGUI : MonoBehaviour, IEventListener
 
         if (Input.GetKeyDown(KeyCode.Tab) && state != eState.menu)
         {
-            if (GameFacade.gameLogicManager.IsRoundActive() || (int)GameFacade.gameLogicManager.state == (int)GameLogicManager.eState.warmup)
+            if (GameFacade.gameLogicManager.IsRoundActive() || GameFacade.gameLogicManager.state == GameLogicManager.eState.warmup)
             {
-                if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deathmatch)
+                if (GameFacade.gameLogicManager.gameMode == GameLogicManager.eGameMode.deathmatch)
                 {
                     statisticWindow = Instantiate(Resources.Load("UI/UIStatistic")) as GameObject;
                 }
@@ -167,7 +167,7 @@ class GameGUI : MonoBehaviour, IEventListener
             state = eState.menu;
             GameFacade.eventController.DispatchEvent(new eEvent(eEventType.EVENT_USER_MENU_ENTER));
             A10Logo.SetActive(true);
-            if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deathmatch)
+            if (GameFacade.gameLogicManager.gameMode == GameLogicManager.eGameMode.deathmatch)
             {
                 GameFacade.windowManager.ShowWindow("UI/UIGameMenu", true);
             }
@@ -214,7 +214,7 @@ class GameGUI : MonoBehaviour, IEventListener
     {
         if (stateLabel != null)
         {
-            switch ((eEventType)e.mType)
+            switch (e.mType)
             {
                 case eEventType.EVENT_ROUND_FINISH:
                     A10Logo.SetActive(true);
@@ -226,7 +226,7 @@ class GameGUI : MonoBehaviour, IEventListener
                     {
                         Destroy(roundResults);
                     }
-                    if ((int)GameFacade.gameLogicManager.gameMode == (int)GameLogicManager.eGameMode.deathmatch)
+                    if (GameFacade.gameLogicManager.gameMode == GameLogicManager.eGameMode.deathmatch)
                     {
                         roundResults = Instantiate(Resources.Load("UI/UIRoundResults")) as GameObject;
                     }
@@ -309,12 +309,12 @@ class GameGUI : MonoBehaviour, IEventListener
                 case eEventType.EVENT_UPDATE_AMMO_GUI:
                     int value = (int)e.mData1;
                     if (value >= 0)
-                        ammoSprite.fillAmount = Mathf.Clamp01((float)((int)e.mData1) / 20);
+                        ammoSprite.fillAmount = Mathf.Clamp01((float)value / 20);
                     else
                         ammoSprite.fillAmount = 1;
                     if (value >= 0)
                     {
-                        ammoLabel.text = ((int)e.mData1).ToString();
+                        ammoLabel.text = value.ToString();
                     }
                     else
                     {

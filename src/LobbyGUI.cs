@@ -57,8 +57,8 @@ public class LobbyGUI : MonoBehaviour
 
 
         GUI.skin.box.fontStyle = FontStyle.Bold;
-        GUI.Box(new Rect((float)((Screen.width - 400) / 2), (float)((Screen.height - 350) / 2), 400f, 300f), "Join or Create a Room");
-        GUILayout.BeginArea(new Rect((float)((Screen.width - 400) / 2), (float)((Screen.height - 350) / 2), 400f, 300f));
+        GUI.Box(new Rect((Screen.width - 400) / 2, (Screen.height - 350) / 2, 400f, 300f), "Join or Create a Room");
+        GUILayout.BeginArea(new Rect((Screen.width - 400) / 2, (Screen.height - 350) / 2, 400f, 300f));
         GUILayout.Space(25f);
         GUILayout.BeginHorizontal(new GUILayoutOption[0]);
         GUILayout.Label("Player name:", new GUILayoutOption[]

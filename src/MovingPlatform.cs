@@ -69,12 +69,11 @@ class MovingPlatform : Photon.MonoBehaviour
 
             Vector3 newPos = Vector3.Lerp(transform.position, this.correctPos, Time.deltaTime * 5);
             Vector3 delta = newPos - transform.position;
-            Vector3 d2 = delta;
             foreach (CharacterController controller in mCharacters)
             {
-                controller.transform.position += d2;
+                controller.transform.position += delta;
             }
-            transform.position += d2;
+            transform.position += delta;
             transform.rotation = Quaternion.Lerp(transform.rotation, this.correctRot, Time.deltaTime * 5);
         }
     }

@@ -159,8 +159,7 @@ public class PlayerController : PlayerBehaviour {
 
                     }
                     bool explode = false;
-                    System.Collections.ICollection weapons = weaponController.possibleWeapons;
-                    if (weaponId >= 0 && weaponId < weapons.Count) {
+                    if (weaponId >= 0 && weaponId < weaponController.possibleWeapons.Length) {
                         explode = weaponController.possibleWeapons[weaponId].weaponType == "rocket_launcher";
                         explode = explode || weaponController.possibleWeapons[weaponId].weaponType == "grenade";
                     }

@@ -19,8 +19,6 @@ class RoomListTable : MonoBehaviour
 
     public void UpdateRooms(RoomInfo[] rooms)
     {
-        List<RoomInfo> newRooms = new List<RoomInfo>();
-        List<Transform> oldObjects = new List<Transform>();
         for (int i = 0; i < rooms.Length; ++i)
         {
             bool found = false;

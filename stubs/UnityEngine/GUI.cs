@@ -110,9 +110,8 @@ namespace UnityEngine
         {
             nextName = null;
             Draw("button", text);
-            string unused;
             int n = lines.FindAll(l => l == "[button] " + text).Count;
-            return Take(text, false, out unused) || Take(text + ":" + n, false, out unused);
+            return Take(text, false, out _) || Take(text + ":" + n, false, out _);
         }
 
         internal static string TextField(string text, int maxLength)
