@@ -246,13 +246,13 @@ class GameGUI : MonoBehaviour, IEventListener
                 case eEventType.EVENT_ROUND_PREPAREFINISH:
                     stateLabel.gameObject.SetActive(true);
                     countdown = "Finish: %1";
-                    mCountdownTimeout = 4;
+                    mCountdownTimeout = GameLogicManager.wait_between_states;
                     UpdateLabelByCountdown();
                     break;
                 case eEventType.EVENT_ROUND_PREPARESTART:
                     stateLabel.gameObject.SetActive(true);
                     countdown = "Prepare: %1";
-                    mCountdownTimeout = 4;
+                    mCountdownTimeout = GameLogicManager.wait_between_states;
                     UpdateLabelByCountdown();
                     break;
                 case eEventType.EVENT_ROUND_START:

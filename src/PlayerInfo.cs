@@ -69,7 +69,7 @@ public class PlayerInfo : PlayerBehaviour{
 
 	public void DeserializeData(Hashtable hash){
         state = (eState)(int)hash["state"];
-        if ((int)state != 0) {
+        if (state != eState.alive) {
             playerController.DisableControl();
             playerController.EnableRagdoll();
         }

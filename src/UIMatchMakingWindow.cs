@@ -28,7 +28,7 @@ class UIMatchMakingWindow : UIWindow {
 
 	public void OnPhotonRandomJoinFailed() {
 		Hashtable roomProperty = new Hashtable();
-		roomProperty.Add("roundTime", 300);
+		roomProperty.Add("roundTime", GameFacade.ROUND_LENGTH);
 		roomProperty.Add("minPlayers", 2);
 		roomProperty.Add("gamemode", GameLogicManager.eGameMode.deathmatch);
 
@@ -53,7 +53,7 @@ class UIMatchMakingWindow : UIWindow {
 	public void OnPrivateRoomCallback(bool result, bool isVisible, string roomName) {
 		if (result) {
 			Hashtable roomProperty = new Hashtable();
-			roomProperty.Add("roundTime", 300);
+			roomProperty.Add("roundTime", GameFacade.ROUND_LENGTH);
 			roomProperty.Add("minPlayers", 2);
 			roomProperty.Add("gamemode", GameLogicManager.eGameMode.deathmatch);
 
