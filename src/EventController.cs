@@ -45,11 +45,11 @@ public class EventController {
         }
         System.Collections.Generic.List<IEventListener> list = new System.Collections.Generic.List<IEventListener>(mSubscribeHash[e.mType] as System.Collections.Generic.List<IEventListener>);
         for (int i = 0; i < list.Count; i++) {
-            bool flag = true;
+            bool isAlive = true;
             bool isMono = list[i] is MonoBehaviour;
-            flag = flag && list[i] != null; 
-            flag = flag && (!isMono || (list[i] as MonoBehaviour) != null);
-            if (flag) {
+            isAlive = isAlive && list[i] != null; 
+            isAlive = isAlive && (!isMono || (list[i] as MonoBehaviour) != null);
+            if (isAlive) {
                 if (!e.canPropagation) {
                     break;
                 }

@@ -54,11 +54,11 @@ class GameFacade{
     }
 
     //------------------------------------
-    public static int someid = 0;
+    public static int lastId = 0;
     //----------------------------------
     public static int GetNextId()
     {
-        return ++someid;
+        return ++lastId;
     }
 
     //-------------------------------------

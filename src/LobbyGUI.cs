@@ -119,10 +119,10 @@ public class LobbyGUI : MonoBehaviour
         {
             GUILayout.Label(PhotonNetwork.GetRoomList().Length + " currently available. Join either:", new GUILayoutOption[0]);
             this.scrollPos = GUILayout.BeginScrollView(this.scrollPos, new GUILayoutOption[0]);
-            RoomInfo[] array = PhotonNetwork.GetRoomList();
-            for (int i = 0; i < array.Length; i++)
+            RoomInfo[] rooms = PhotonNetwork.GetRoomList();
+            for (int i = 0; i < rooms.Length; i++)
             {
-				RoomInfo roomInfo = array[i];
+				RoomInfo roomInfo = rooms[i];
                 GUILayout.BeginHorizontal(new GUILayoutOption[0]);
                 GUILayout.Label(roomInfo.name + " " + roomInfo.playerCount + "/" + roomInfo.maxPlayers, new GUILayoutOption[0]);
                 if (GUILayout.Button("Join", new GUILayoutOption[0]))

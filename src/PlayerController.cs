@@ -268,13 +268,13 @@ public class PlayerController : PlayerBehaviour {
         OnJetpackDisabled();
         if (isMine) {
             body.SetActive(false);
-            foreach (GameObject gameObject in bodyParts){
-                gameObject.SetActive(false);
+            foreach (GameObject bodyPart in bodyParts){
+                bodyPart.SetActive(false);
             }
         } else {
             body.SetActive(true);
-            foreach (GameObject gameObject in bodyParts) {
-                gameObject.SetActive(true);
+            foreach (GameObject bodyPart in bodyParts) {
+                bodyPart.SetActive(true);
             }
         }
 

@@ -22,7 +22,7 @@ class RaycastWeapon : BaseWeapon
 	public override void Shoot(WeaponController player, string shootId)
 	{
 		base.Shoot(player, shootId);
-		Vector3 a = Vector3.zero;
+		Vector3 spread = Vector3.zero;
 
 		float accuracy = shootAccuracy;
 
@@ -31,14 +31,14 @@ class RaycastWeapon : BaseWeapon
 			accuracy = zoomAccuracy;
 		}
 
-		a.x += Random.Range(0, 1-accuracy) * ((Random.Range(0f, 1f) > 0.5f) ? 1: -1);
-		a.y += Random.Range(0, 1-accuracy) * ((Random.Range(0f, 1f) > 0.5f) ? 1: -1);
+		spread.x += Random.Range(0, 1-accuracy) * ((Random.Range(0f, 1f) > 0.5f) ? 1: -1);
+		spread.y += Random.Range(0, 1-accuracy) * ((Random.Range(0f, 1f) > 0.5f) ? 1: -1);
 		
-		a.z = 1;
-		a = player.playerCamera.transform.TransformDirection(a);
+		spread.z = 1;
+		spread = player.playerCamera.transform.TransformDirection(spread);
 		
 		Vector3 direction = player.playerCamera.transform.forward;
-		RaycastHit hit = RayCastShoot(player.playerCamera.transform.position + direction.normalized, direction + a);
+		RaycastHit hit = RayCastShoot(player.playerCamera.transform.position + direction.normalized, direction + spread);
 		if (player.isMine){ //А наносит урон только клиент имевший право
 			if (hit.transform != null)
 			{

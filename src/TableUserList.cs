@@ -49,7 +49,7 @@ class TableUserList : MonoBehaviour {
 		}
 		
 		// Remove removed tables
-		List<EntryUserList> mRemoveList = new List<EntryUserList>();
+		List<EntryUserList> removeList = new List<EntryUserList>();
 		for(int i=0; i<userList.Count; i++)
 		{	
 			if(userList[i]!=null)
@@ -65,15 +65,15 @@ class TableUserList : MonoBehaviour {
 				
 				if(!hasRec)
 				{
-					mRemoveList.Add(userList[i]);
+					removeList.Add(userList[i]);
 				}
 			}
 		}
 		// Remove tables
-		for(int i=0; i<mRemoveList.Count; i++)
+		for(int i=0; i<removeList.Count; i++)
 		{
-			userList.Remove(mRemoveList[i]);
-			Destroy(mRemoveList[i].gameObject);
+			userList.Remove(removeList[i]);
+			Destroy(removeList[i].gameObject);
 		}
 		if(redTeamScore!=null && teamId==1)
 		{
