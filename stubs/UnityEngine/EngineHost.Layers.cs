@@ -9,6 +9,5 @@ namespace UnityEngine
             LayerMask.ResetNames();
             for (int i = 0; i < userLayers.Length && 8 + i < 32; i++) LayerMask.names[8 + i] = userLayers[i];
         }
-        public static void SetLayerName(int layer, string name) { LayerMask.names[layer] = name; }
     }
 }
